@@ -1,3 +1,4 @@
+using Rocketgirl;
 using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;

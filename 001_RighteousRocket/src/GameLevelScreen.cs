@@ -1,3 +1,4 @@
+using Rocketgirl;
 namespace RighteousRocket
 {
     using System;
@@ -645,7 +646,7 @@ namespace RighteousRocket
         /// <summary>
         /// The inputManager.
         /// </summary>
-        private InputManager inputManager;
+        private Rocketgirl.InputManager inputManager;
 
         /// <summary>
         /// The introFader.
@@ -2054,7 +2055,6 @@ namespace RighteousRocket
             this.levelLabel2.Visible = false;
             this.levelTextProxySprite.Enabled = false;
             this.levelText2ProxySprite.Enabled = false;
-            MediaPlayer.IsVisualizationEnabled = true;
 
             this.timeSinceLevelStart = TimeSpan.Zero;
             this.timeUntilNextLevel = TimeSpan.FromSeconds(60);

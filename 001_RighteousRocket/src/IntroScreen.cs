@@ -1,3 +1,4 @@
+using Rocketgirl;
 using System;
 using System.Threading;
 using Microsoft.Xna.Framework;

@@ -1,3 +1,4 @@
+using Rocketgirl;
 using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
@@ -34,7 +35,7 @@ namespace RighteousRocket
         private ContentManager contentManager;
         private Sprite girl;
 
-        private InputManager inputManager;
+        private Rocketgirl.InputManager inputManager;
         private List<TextButton> buttons = new List<TextButton>();
 
         private Vector2 positionOffset = Vector2.Zero;
@@ -200,7 +201,7 @@ namespace RighteousRocket
             base.LoadContent();
         }
 
-        private void worldSelected(TextButton button)
+        private void worldSelected(TextButton button, bool wasTouch)
         {
             this.sound_click.Play();
             MyGame.StartLevel = button.Tag;

@@ -1,3 +1,4 @@
+using Rocketgirl;
 using Microsoft.Xna.Framework;
 
 namespace RighteousRocket

@@ -1,3 +1,4 @@
+using Rocketgirl;
 using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
@@ -13,7 +14,7 @@ namespace RighteousRocket
     internal class PauseDialog : Sprite
     {
         private bool didCancel;
-        private InputManager inputManager;
+        private Rocketgirl.InputManager inputManager;
         private int selectedIndex;
         private TextHelper titleLabel;
 

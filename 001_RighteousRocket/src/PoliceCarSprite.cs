@@ -1,3 +1,4 @@
+using Rocketgirl;
 using System;
 using System.Linq;
 using Microsoft.Xna.Framework;

@@ -1,3 +1,4 @@
+using Rocketgirl;
 #region Using Statements
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;

@@ -1,3 +1,4 @@
+using Rocketgirl;
 using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
@@ -57,7 +58,7 @@ namespace RighteousRocket
     private Sprite buyButton;
     private ContentManager contentManager;
     private Sprite girl;
-    private InputManager inputManager;
+    private Rocketgirl.InputManager inputManager;
     private SoundEffect soundEffectPause;
     private Sprite pressStart;
     private ScreenFader screenFader;

@@ -32,6 +32,8 @@ namespace Rocketgirl
         public void Activate()
         {
             this.IsActive = true;
+            this.scoreLabel.FontText = this.Score.ToString();
+            this.highScoreLabel.FontText = "HI " + this.HighScore.ToString();
 
 
             // Add the other front images

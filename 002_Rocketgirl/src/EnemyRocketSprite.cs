@@ -37,7 +37,7 @@ namespace Rocketgirl
       FrameIndex = MaxFrameIndex - (((ScaleVelocity + MAX_SCALE_VELOCITY)/(MAX_SCALE_VELOCITY*2)) * (MaxFrameIndex-MinFrameIndex));
       // Lets the frame move at most one frame-rate-scaled step from the previous one, to avoid
       // visible jumps.
-      FrameIndex = MathHelper.Clamp(FrameIndex, lastFrameIndex-(1*ScreenDimensions.FrameRateScaleFactor), FrameIndex + (1*ScreenDimensions.FrameRateScaleFactor));
+      FrameIndex = MathHelper.Clamp(FrameIndex, lastFrameIndex-(1*ScreenDimensions.FrameRateScaleFactor), lastFrameIndex + (1*ScreenDimensions.FrameRateScaleFactor));
       // interpolate velocity to scale to final destination
       // scale interpolation velocity by elapsed time
       float timeDeltaScale = (float)gameTime.ElapsedGameTime.TotalSeconds/(1/60f);

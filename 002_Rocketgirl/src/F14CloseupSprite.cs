@@ -459,7 +459,7 @@ namespace Rocketgirl
                         oldPlayerPosition = GameLevelScreen.PlayerPosition;
                     }
 
-                    float timeStep = (float)gameTime.ElapsedGameTime.TotalSeconds / (float)(1f / 60f);
+                    timeStep = (float)gameTime.ElapsedGameTime.TotalSeconds / (float)(1f / 60f);
                     Acceleration = new Vector2(Velocity.X * -5f, Velocity.Y * -2f) * timeStep;
                     Velocity += new Vector2((TargetPosition.X - Position.X) / 6f, (TargetPosition.Y - Position.Y) / 6f) * timeStep;
                     ScaleAcceleration = ScaleVelocity * -3f * timeStep;
@@ -493,7 +493,7 @@ namespace Rocketgirl
                         mode = F14CloseupSpriteMode.PiggyBack;
                     }
 
-                    float timeStep = (float)gameTime.ElapsedGameTime.TotalSeconds / (float)(1f / 60f);
+                    timeStep = (float)gameTime.ElapsedGameTime.TotalSeconds / (float)(1f / 60f);
                     Acceleration = new Vector2(Velocity.X * -5f, Velocity.Y * -2f) * timeStep;
                     Velocity += new Vector2((TargetPosition.X - Position.X) / 6f, (TargetPosition.Y - Position.Y) / 6f) * timeStep;
                     ScaleAcceleration = ScaleVelocity * -3f * timeStep;
@@ -505,7 +505,7 @@ namespace Rocketgirl
 
                 case F14CloseupSpriteMode.PiggyBack:
                 {
-                    float timeStep = (float)gameTime.ElapsedGameTime.TotalSeconds / (float)(1f / 60f);
+                    timeStep = (float)gameTime.ElapsedGameTime.TotalSeconds / (float)(1f / 60f);
                     Acceleration = new Vector2(Velocity.X * -3f, Velocity.Y * -2f) * timeStep;
                     Velocity += new Vector2((TargetPosition.X - Position.X) / 4f, (TargetPosition.Y - Position.Y) / 4f) * timeStep;
                     ScaleAcceleration = ScaleVelocity * -5f * timeStep;
@@ -537,7 +537,7 @@ namespace Rocketgirl
                     else
                         FrameIndexVelocity = 0.25f;
 
-                    float timeStep = (float)gameTime.ElapsedGameTime.TotalSeconds / (float)(1f / 60f);
+                    timeStep = (float)gameTime.ElapsedGameTime.TotalSeconds / (float)(1f / 60f);
                     Acceleration = new Vector2(Velocity.X * -5f, Velocity.Y * -2f) * timeStep;
                     Velocity += new Vector2((TargetPosition.X - Position.X) / 6f, (TargetPosition.Y - Position.Y) / 6f) * timeStep;
                     ScaleAcceleration = ScaleVelocity * -5f * timeStep;
@@ -552,7 +552,7 @@ namespace Rocketgirl
                 case F14CloseupSpriteMode.Tilted:
                 {
                     modeTime+= gameTime.ElapsedGameTime;
-                    float timeStep = (float)gameTime.ElapsedGameTime.TotalSeconds / (float)(1f / 60f);
+                    timeStep = (float)gameTime.ElapsedGameTime.TotalSeconds / (float)(1f / 60f);
                     Acceleration = new Vector2(Velocity.X * -5f, Velocity.Y * -2f) * timeStep;
                     Velocity += new Vector2((TargetPosition.X - Position.X) / 6f, (TargetPosition.Y - Position.Y) / 6f) * timeStep;
                     ScaleAcceleration = ScaleVelocity * -2f * timeStep;
@@ -612,7 +612,7 @@ namespace Rocketgirl
                         MaxFrameIndex = FRAME_TILTED_START - 1;
                     }
 
-                    float timeStep = (float)gameTime.ElapsedGameTime.TotalSeconds / (float)(1f / 60f);
+                    timeStep = (float)gameTime.ElapsedGameTime.TotalSeconds / (float)(1f / 60f);
                     Acceleration = new Vector2(Velocity.X * -5f, Velocity.Y * -2f) * timeStep;
                     Velocity += new Vector2((TargetPosition.X - Position.X) / 6f, (TargetPosition.Y - Position.Y) / 6f) * timeStep;
                     ScaleAcceleration = ScaleVelocity * -2f * timeStep;
@@ -623,7 +623,7 @@ namespace Rocketgirl
                 
                 case F14CloseupSpriteMode.Exiting:
                 {
-                    float timeStep = (float)gameTime.ElapsedGameTime.TotalSeconds / (float)(1f / 60f); // correct speed for 60Hz frequency
+                    timeStep = (float)gameTime.ElapsedGameTime.TotalSeconds / (float)(1f / 60f); // correct speed for 60Hz frequency
                     Acceleration = new Vector2(Velocity.X * -5f, Velocity.Y * -2f) * timeStep;
                     Velocity += new Vector2((TargetPosition.X - Position.X) / 6f, (TargetPosition.Y - Position.Y) / 6f) * timeStep;
                     ScaleAcceleration = ScaleVelocity * -2f * timeStep;
@@ -688,11 +688,11 @@ namespace Rocketgirl
                     break;
             }
 
-            // Both branches set the same value, so Depth is always DepthBack.
+            // Below full size the jet flies behind; at full size and above it comes to the front.
             if (Scale < 1f)
                 Depth = DepthBack;
             else
-                Depth = DepthBack;
+                Depth = DepthFront;
 
             base.Update(gameTime);
 

@@ -2851,6 +2851,13 @@ namespace Rocketgirl
 									var hasHit = false;
 									
 									numShootersVisible++;
+									// Shooters above the current maximum are struck by lightning
+									// at random (1 in 120 per frame) to thin them out.
+									if (numShootersVisible > difficulty_shooters_max && Randomizer.Instance.Next(120) == 0)
+									{
+										LightningStrikeAt(sprite.Position);
+										hasHit = true;
+									}
 								
 									// enemies
 									foreach (Sprite enemy in enemies)
@@ -3265,9 +3272,9 @@ namespace Rocketgirl
 									
 										var trexMaxY = rocksMaxY[0] - 300;
 												
-										// This compares the proxy's X with a height taken from the
+										// This compares the proxy's Y with a height taken from the
 										// floor profile, and sets Y when it is exceeded.
-										if (trexProxySprite.Position.X > trexMaxY)
+										if (trexProxySprite.Position.Y > trexMaxY)
 										{
 											trexProxySprite.Position = new Vector2(trexProxySprite.Position.X, trexMaxY);
 										}

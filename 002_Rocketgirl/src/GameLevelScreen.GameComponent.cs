@@ -74,7 +74,6 @@ namespace Rocketgirl
             levelTextProxySprite.Enabled = false;
             levelText2ProxySprite.Enabled = false;
 
-            MediaPlayer.IsVisualizationEnabled = true;
 
             // reset timer
             timeSinceLevelStart = TimeSpan.Zero;

@@ -21,6 +21,7 @@ namespace Rocketgirl
         private const int NUM_INITIAL_LIVES = 5;
         private const int NUM_MAXIMUM_LIVES = 15;
         private const float BOSS_MAX_STRENGTH = 400;
+        private const float PI = MathHelper.Pi;
 
         public const float DEPTH_PAUSE_DIALOG = 0.04f;
         public const float DEPTH_PAUSE_LABEL = 0.05f;
@@ -390,6 +391,8 @@ namespace Rocketgirl
         bool Player1InNormalMode { get { return (girl.MinFrameIndex == int.MinValue) && (!girl.IsDead); } }
 
         public int Score { get { return score; } }
+
+        public bool IsPaused { get { return isPaused; } }
 
         public static Vector2 WorldSpeed { get { return _worldSpeed; } }
 

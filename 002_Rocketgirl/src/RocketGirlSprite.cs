@@ -54,9 +54,10 @@ namespace Rocketgirl
         }
 
         /// <summary>
-        /// Only the separate falling sprite is started here; IsDead is not set by this method.
+        /// Starts the separate falling sprite and marks the girl dead.
         /// </summary>
         public void Die() {            
+            IsDead = true;
             piggybackSpriteDied.IsActive = true;
             piggybackSpriteDied.Position = Position;
             piggybackSpriteDied.Velocity = Velocity;

@@ -5,10 +5,10 @@ namespace Rocketgirl
 {
     internal class ScreenDimensions
     {
-        public const float MinX = 0f;
-        public const float MaxX = 1280f;
+        public const float LeftEdge = 0f;
+        public const float RightEdge = 1280f;
         public const float MinY = 0f;
-        public const float MaxY = 720f;
+        public const float BottomEdge = 720f;
         public const float Width = 1280f;
         public const float Height = 720f;
         /// <summary>

@@ -1,0 +1,13 @@
+namespace Rocketgirl
+{
+    static class Program
+    {
+        static void Main(string[] args)
+        {
+            using (MyGame game = new MyGame())
+            {
+                game.Run();
+            }
+        }
+    }
+}

@@ -22,7 +22,7 @@ namespace Rocketgirl
             Depth = MathHelper.Lerp(MaxDepth, MinDepth, MathHelper.Clamp((Scale - 0.1f) / 0.9f, 0, 1));
 
             // Past the left edge the jet frees its place in the pool.
-            if (Position.X + Width / 2 < ScreenDimensions.MinX)
+            if (Position.X + Width / 2 < ScreenDimensions.LeftEdge)
             {
                 IsActive = false;
             }

@@ -231,7 +231,7 @@ namespace Rocketgirl
 
         public override void Update(GameTime gameTime)
         {
-            if (Mouse.GetState().LeftButton == ButtonState.Pressed || inputManager.DidPressKey(Keys.Enter))
+            if (inputManager.DidClick() || inputManager.DidPressKey(Keys.Enter))
             {
                 LogicalGamer.SetPlayerIndex(LogicalGamerIndex.One, PlayerIndex.One);
 

@@ -19,6 +19,12 @@ namespace Rocketgirl
             get { return newKeyboardState; }
         }
 		KeyboardState oldKeyboardState;
+		MouseState newMouseState;
+		public MouseState MouseState
+		{
+			get { return newMouseState; }
+		}
+		MouseState oldMouseState;
 
 		/// <summary>
 		/// Pads are read only in Update, so these maps are empty until the first Update; any Did*
@@ -65,6 +71,14 @@ namespace Rocketgirl
 		{
 			return GamePadDidMoveUp(playerIndex)  ||
                 DidPressKey(Keys.Up);
+		}
+		/// <summary>
+		/// True only on the frame the left mouse button goes down.
+		/// </summary>
+		public bool DidClick()
+		{
+			return newMouseState.LeftButton == ButtonState.Pressed &&
+				oldMouseState.LeftButton == ButtonState.Released;
 		}
         public bool DidPressKey(Keys key)
         {
@@ -148,6 +162,7 @@ namespace Rocketgirl
 
             // reset the old key state to the new key state
             oldKeyboardState = newKeyboardState;
+            oldMouseState = newMouseState;
 		}
 
 		/// <summary>
@@ -160,6 +175,8 @@ namespace Rocketgirl
 			oldKeyboardState = newKeyboardState;
             // set the new key state for all keys
             newKeyboardState = Keyboard.GetState();
+            oldMouseState = newMouseState;
+            newMouseState = Mouse.GetState();
 
 			// reset the old pad state to the new pad state
 			foreach (PlayerIndex playerIndex in gamePadStates.Keys)

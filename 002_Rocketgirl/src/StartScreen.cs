@@ -378,7 +378,7 @@ namespace Rocketgirl
       switch (mode)
       {
         case StartScreenModeType.Normal:
-          if (Mouse.GetState().LeftButton == ButtonState.Pressed ||
+          if (inputManager.DidClick() ||
               inputManager.DidPressKey(Keys.Enter)) {
             // Before the intro ends a press only skips to the final scene; a second press starts
             // the game.

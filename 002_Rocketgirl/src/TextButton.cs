@@ -27,20 +27,12 @@ namespace Rocketgirl
         Texture2D normalTexture;
         Texture2D pressedTexture;
         TextHelper label;
-        MouseState oldMouseState;
 
         public TextButton(Game game, string text, string textureName, string pressedTextureName)
             : base(game, textureName)
         {
             this.text = text;
             this.pressedTextureName = pressedTextureName;
-        }
-
-        public override void Initialize()
-        {
-            // A button held down while the button appears is not a click.
-            oldMouseState = Mouse.GetState();
-            base.Initialize();
         }
 
         protected override void LoadContent()
@@ -54,14 +46,13 @@ namespace Rocketgirl
         public override void Update(GameTime gameTime)
         {
             // A click is the frame the left button goes down over the button.
-            MouseState mouseState = Mouse.GetState();
-            bool clicked = mouseState.LeftButton == ButtonState.Pressed &&
-                oldMouseState.LeftButton == ButtonState.Released &&
+            InputManager inputManager = ((MyGame)Game).InputManager;
+            MouseState mouseState = inputManager.MouseState;
+            bool clicked = inputManager.DidClick() &&
                 BoundingBox.Contains(new Vector3(mouseState.X, mouseState.Y, 0)) != ContainmentType.Disjoint;
-            oldMouseState = mouseState;
 
             if (ButtonPressed2 != null && (clicked || IsSelected &&
-                ((MyGame)Game).InputManager.DidSelect(LogicalGamer.GetPlayerIndex(LogicalGamerIndex.One))))
+                inputManager.DidSelect(LogicalGamer.GetPlayerIndex(LogicalGamerIndex.One))))
             {
                 ButtonPressed2(this, clicked);
             }

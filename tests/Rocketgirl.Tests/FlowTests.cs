@@ -16,7 +16,7 @@ namespace Rocketgirl.Tests
             d.Step(30);
             d.Press(Keys.Enter);
             Assert.True(d.StepUntil(() => Screen<GameLevelScreen>().Enabled, 60));
-            d.Step(300);
+            d.Step(60);
             d.Press(Keys.Escape);
             d.Step(30);
             Assert.True(d.Game.IsPaused);

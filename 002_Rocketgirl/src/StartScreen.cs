@@ -263,6 +263,8 @@ namespace Rocketgirl
     /// </summary>
     private void Deactivate()
     {
+      // A song still playing when it is unloaded can break the next song's loading.
+      MediaPlayer.Stop();
       contentManager.Unload();
       components.Clear();
       villains.Clear();

@@ -1,0 +1,118 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using GarbebexLib;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Media;
+using Xunit;
+
+namespace Rocketgirl.Tests
+{
+    /// <summary>The faults of the first commit mended in 89df75b (issue 6): each test fails without its mend.</summary>
+    public class FaultTests : RulesTest
+    {
+        public FaultTests(GameDriver driver) : base(driver) { }
+
+        [Fact]
+        public void TheTRexProxyIsKeptAboveTheFloor()
+        {
+            // Level 2 brings the T. rex in at 18 s; its proxy wanders, held 300 above the floor's left end.
+            var level = StartLevel(2, 20);
+            var proxy = (Sprite)Field(level, "trexProxySprite");
+            Assert.True(proxy.Enabled && (bool)Field(level, "effect_trex"));
+            d.Run(() => proxy.Position = new Vector2(0, 700));
+            UpdateWithLoadedDice(level, 250, 1); // not the rare jump to a random place
+            float limit = ((float[])Field(level, "rocksMaxY"))[0] - 300;
+            Assert.InRange(limit, 20, 680);
+            Assert.Equal(limit, proxy.Position.Y);
+            ToTitle();
+        }
+
+        [Fact]
+        public void ShootersBeyondTheMaximumAreStruckByLightning()
+        {
+            // From 6 s level 1 sends one shooter at a time; at 16 s the maximum drops to none (no storm till 20 s).
+            var level = StartLevel(1, 8);
+            var shooters = ((List<Sprite>)Field(level, "shooters")).Cast<AnimatedSprite>().ToList();
+            var bolt = (Sprite)Field(level, "lightningBolt");
+            Assert.True(d.StepUntil(() => shooters.Any(s => s.Enabled && !s.IsDead), 600));
+            UpdateWithLoadedDice(level, 120, 0); // the 1-in-120 chance comes up, but the shooter is within the maximum
+            Assert.False(bolt.Enabled);
+            var shooter = shooters.Single(s => s.Enabled && !s.IsDead);
+            d.Run(() => MediaPlayer.Play(MediaPlayer.Queue.ActiveSong, TimeSpan.FromSeconds(16.5)));
+            var struckAt = shooter.Position / new Vector2(1280, 720) * 40 - new Vector2(20); // in the bolt's -20..20 space
+            UpdateWithLoadedDice(level, 120, 0);
+            Assert.Equal(0, (int)Field(level, "difficulty_shooters_max"));
+            Assert.True(shooter.IsDead);
+            Assert.True(bolt.Enabled);
+            var at = ((LightningBolt)Field(bolt, "lightningBolt")).Destination;
+            Near(struckAt, new Vector2(at.X, at.Y));
+            ToTitle();
+        }
+
+        [Fact]
+        public void TheRocketGirlIsDeadOnceSheDiesAndGoesOnceSheHasFallen() => d.Run(() =>
+        {
+            var girl = new RocketGirlSprite(d.Game) { Position = new Vector2(400, 300) };
+            girl.Die();
+            Assert.True(girl.IsDead);
+            girl.Update(Gt(1 / 60.0));
+            Assert.True(girl.Enabled);
+            girl.Position = new Vector2(400, 800);
+            girl.Update(Gt(1 / 60.0));
+            Assert.False(girl.Enabled || girl.Visible);
+        });
+
+        [Fact]
+        public void TheCloseupJetIsInFrontAtFullSizeAndBehindBelowIt() => d.Run(() =>
+        {
+            var jet = new F14CloseupSprite(d.Game) { DepthBack = 0.5f, DepthFront = 0.05f };
+            jet.Initialize();
+            // It enters at twice full size and shrinks to full size in 3 s, then chases.
+            jet.Show();
+            jet.Update(Gt(1 / 60.0));
+            Assert.Equal(0.05f, jet.Depth);
+            jet.Update(Gt(3));
+            jet.Update(Gt(1 / 60.0));
+            Assert.Equal(1f, jet.Scale, 2);
+            Assert.Equal(0.05f, jet.Depth);
+            jet.Scale = 0.8f;
+            jet.Update(Gt(1 / 60.0));
+            Assert.Equal(0.5f, jet.Depth);
+        });
+
+        [Fact]
+        public void AnEnemyRocketTurnsAtMostOneFrameAnUpdateEitherWay() => d.Run(() =>
+        {
+            // Still in scale, its pose is frame 14.5 of 0..29.
+            var rocket = new EnemyRocketSprite(d.Game) { TargetScale = 1, TargetScaleMin = 1, TargetScaleMax = 1 };
+            rocket.Update(Gt(1 / 60.0));
+            Assert.Equal(1f, rocket.FrameIndex);
+            rocket.Update(Gt(1 / 60.0));
+            Assert.Equal(2f, rocket.FrameIndex);
+            rocket.FrameIndex = 29;
+            rocket.Update(Gt(1 / 60.0));
+            Assert.Equal(28f, rocket.FrameIndex);
+        });
+
+        [Fact]
+        public void TheEndingShowsTheScoreAndHighScoreTheLevelHandsOver()
+        {
+            // As the last level ends: it has reached the ending and closes; MyGame hands its scores over.
+            ToTitle();
+            var level = Screen<GameLevelScreen>();
+            d.Run(() =>
+            {
+                SetField(level, "score", 1234);
+                SetField(level, "highScore", 5678);
+                level.DidReachEnding = true;
+            });
+            CloseTitleFor(level);
+            var ending = Screen<EndingScreen>();
+            Assert.True(d.StepUntil(() => ending.Enabled, 10));
+            Assert.Equal("1234", ((TextHelper)Field(ending, "scoreLabel")).FontText);
+            Assert.Equal("HI 5678", ((TextHelper)Field(ending, "highScoreLabel")).FontText);
+            ToTitle();
+        }
+    }
+}

@@ -8,20 +8,22 @@ namespace Rocketgirl.Tests
         public FlowTests(GameDriver driver) : base(driver) { }
 
         [Fact]
-        public void KeyboardWalksFromTheTitleIntoLevelOneAndPauses()
+        public void KeyboardWalksFromTheTitleIntoALevelAndBack()
         {
             ToTitle();
             d.Press(Keys.Enter);
             Assert.True(d.StepUntil(() => Screen<LevelSelectScreen>().Enabled, 60));
-            d.Step(30);
             d.Press(Keys.Enter);
-            Assert.True(d.StepUntil(() => Screen<GameLevelScreen>().Enabled, 60));
-            d.Step(60);
+            var level = Screen<GameLevelScreen>();
+            Assert.True(d.StepUntil(() => Field(level, "gameMode").ToString() == "Playing", 600));
             d.Press(Keys.Escape);
-            d.Step(30);
             Assert.True(d.Game.IsPaused);
-            ToTitle();
-            Assert.False(d.Game.IsPaused);
+            d.Press(Keys.Down);
+            d.Press(Keys.Enter);
+            Assert.True(d.StepUntil(() => Screen<LevelSelectScreen>().Enabled, 60));
+            Assert.False(level.Enabled || d.Game.IsPaused);
+            d.Press(Keys.Escape);
+            Assert.True(d.StepUntil(() => Screen<StartScreen>().Enabled, 60));
         }
     }
 }

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
@@ -37,7 +36,6 @@ namespace GarbebexLib
         readonly GraphicsDevice device;
         readonly LightningDescriptor descriptor;
         readonly BasicEffect effect;
-        readonly Random random = new Random();
         // Per channel maximum, so overlapping segments do not add up and the core stays on top.
         readonly BlendState maxBlend = new BlendState
         {
@@ -115,7 +113,6 @@ namespace GarbebexLib
             BlendState blendState = device.BlendState;
             DepthStencilState depthStencilState = device.DepthStencilState;
             RasterizerState rasterizerState = device.RasterizerState;
-            SamplerState samplerState = device.SamplerStates[0];
 
             device.SetRenderTarget(renderTarget);
             device.Clear(Color.Transparent);
@@ -139,7 +136,6 @@ namespace GarbebexLib
             device.BlendState = blendState;
             device.DepthStencilState = depthStencilState;
             device.RasterizerState = rasterizerState;
-            device.SamplerStates[0] = samplerState;
         }
 
         /// <summary>
@@ -157,13 +153,13 @@ namespace GarbebexLib
                 foreach (var s in segments)
                 {
                     Vector3 d = s.B - s.A;
-                    Vector3 middle = (s.A + s.B) / 2 + Side(d) * d.Length() * Next(-0.2f, 0.2f);
+                    Vector3 middle = (s.A + s.B) / 2 + Side(d) * d.Length() * Randomizer.NextFloat(-0.2f, 0.2f);
                     next.Add((s.A, middle, s.Width));
                     next.Add((middle, s.B, s.Width));
                     if (op == LightningSubdivisionOp.JitterAndFork)
                     {
-                        float angle = Next(0.3f, 0.8f) * (random.Next(2) * 2 - 1);
-                        Vector3 fork = Vector3.Transform(d, Matrix.CreateRotationZ(angle)) * Next(0.3f, 0.5f);
+                        float angle = Randomizer.NextFloat(0.3f, 0.8f) * (Randomizer.CoinFlip() ? 1 : -1);
+                        Vector3 fork = Vector3.Transform(d, Matrix.CreateRotationZ(angle)) * Randomizer.NextFloat(0.3f, 0.5f);
                         next.Add((middle, middle + fork, s.Width * ForkWidth));
                     }
                 }
@@ -195,11 +191,6 @@ namespace GarbebexLib
         {
             Vector3 side = Vector3.Cross(d, Vector3.UnitZ);
             return side == Vector3.Zero ? Vector3.UnitX : Vector3.Normalize(side);
-        }
-
-        float Next(float min, float max)
-        {
-            return min + (float)random.NextDouble() * (max - min);
         }
     }
 }

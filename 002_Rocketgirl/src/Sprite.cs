@@ -209,21 +209,12 @@ namespace Rocketgirl
         }
 
         /// <summary>
-        /// The first disabled sprite of the pool, reset, enabled and shown; null when all are in
-        /// use.
+        /// The level's sprite pool: the first disabled sprite, reset, enabled and shown; null when
+        /// all are in use.
         /// </summary>
         public static Sprite NextSpriteFromArray(List<Sprite> sprites)
         {
-            foreach (Sprite sprite in sprites)
-            {
-                if (!sprite.Enabled)
-                {
-                    sprite.Reset();
-                    sprite.IsActive = true;
-                    return sprite;
-                }
-            }
-            return null;
+            return GameLevelScreen.nextSpriteFromArray(sprites);
         }
 
         public override void Initialize()

@@ -39,7 +39,7 @@ namespace Rocketgirl.Tests
             UpdateWithLoadedDice(level, 120, 0); // the 1-in-120 chance comes up, but the shooter is within the maximum
             Assert.False(bolt.Enabled);
             var shooter = shooters.Single(s => s.Enabled && !s.IsDead);
-            d.Run(() => MediaPlayer.Play(MediaPlayer.Queue.ActiveSong, TimeSpan.FromSeconds(16.5)));
+            Seek(16.5);
             var struckAt = shooter.Position / new Vector2(1280, 720) * 40 - new Vector2(20); // in the bolt's -20..20 space
             UpdateWithLoadedDice(level, 120, 0);
             Assert.Equal(0, (int)Field(level, "difficulty_shooters_max"));

@@ -15,7 +15,7 @@ namespace Rocketgirl.Tests
             Assert.True(d.StepUntil(() => Screen<LevelSelectScreen>().Enabled, 60));
             d.Press(Keys.Enter);
             var level = Screen<GameLevelScreen>();
-            Assert.True(d.StepUntil(() => Field(level, "gameMode").ToString() == "Playing", 600));
+            Assert.True(d.StepUntil(() => Mode(level) == "Playing", 600));
             d.Press(Keys.Escape);
             Assert.True(d.Game.IsPaused);
             d.Press(Keys.Down);

@@ -1,5 +1,7 @@
+using System;
 using System.Linq;
 using System.Reflection;
+using Microsoft.Xna.Framework.Media;
 using Xunit;
 
 namespace Rocketgirl.Tests
@@ -27,6 +29,24 @@ namespace Rocketgirl.Tests
 
         protected static void SetField(object o, string name, object value) =>
             o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(o, value);
+
+        protected static string Mode(GameLevelScreen level) => Field(level, "gameMode").ToString();
+
+        /// <summary>Moves the playing song, which the level's script follows, to `seconds`.</summary>
+        protected void Seek(double seconds) =>
+            d.Run(() => MediaPlayer.Play(MediaPlayer.Queue.ActiveSong, TimeSpan.FromSeconds(seconds)));
+
+        /// <summary>Writes the save file with this high score and these levels unlocked.</summary>
+        protected static void SaveWithHighScore(int high, params int[] unlocked)
+        {
+            var data = new HighScoreData(10);
+            data.HighScoreForLevel[0] = high;
+            foreach (int level in unlocked)
+                data.IsLevelUnlocked[level] = true;
+            HighScoreData.SaveHighScores(data);
+        }
+
+        protected static void Save(params int[] unlocked) => SaveWithHighScore(0, unlocked);
 
         /// <summary>
         /// Brings the game to the title from wherever it is: the current screen closes, and MyGame

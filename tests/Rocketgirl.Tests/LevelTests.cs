@@ -18,21 +18,9 @@ namespace Rocketgirl.Tests
         public LevelTests(GameDriver driver) : base(driver) { }
 
         GameLevelScreen Level => Screen<GameLevelScreen>();
-        string Mode => Field(Level, "gameMode").ToString();
         int Lives => (int)Field(Level, "lives");
         Sprite Player => (Sprite)Field(Level, "player");
         string Label(object screen, string name) => ((TextHelper)Field(screen, name)).FontText;
-
-        static void Save(params int[] unlocked) => SaveWithHighScore(0, unlocked);
-
-        static void SaveWithHighScore(int high, params int[] unlocked)
-        {
-            var data = new HighScoreData(10);
-            data.HighScoreForLevel[0] = high;
-            foreach (var level in unlocked)
-                data.IsLevelUnlocked[level] = true;
-            HighScoreData.SaveHighScores(data);
-        }
 
         /// <summary>Title, level select (Right to the level, Enter), until the level plays.</summary>
         GameLevelScreen Play(int level)
@@ -44,7 +32,7 @@ namespace Rocketgirl.Tests
             for (int i = 1; i < level; i++)
                 d.Press(Keys.Right);
             d.Press(Keys.Enter);
-            Assert.True(d.StepUntil(() => Level.Enabled && Mode == "Playing", 1200));
+            Assert.True(d.StepUntil(() => Level.Enabled && Mode(Level) == "Playing", 1200));
             Assert.Equal(level, Field(Level, "level"));
             return Level;
         }
@@ -57,7 +45,6 @@ namespace Rocketgirl.Tests
             Assert.True(d.StepUntil(() => MediaPlayer.State == MediaState.Playing && MediaPlayer.PlayPosition > at, 600));
         }
 
-        void Seek(double seconds) => d.Run(() => MediaPlayer.Play(MediaPlayer.Queue.ActiveSong, TimeSpan.FromSeconds(seconds)));
 
         PlayerIndex Pad()
         {
@@ -71,7 +58,7 @@ namespace Rocketgirl.Tests
         {
             Assert.True(d.StepUntil(() => (TimeSpan)Field(Level, "player_invincible") == TimeSpan.Zero, 600));
             d.PressButton(pad, Buttons.A);
-            Assert.True(d.StepUntil(() => (bool)Field(Level, "player_dead") || Mode != "Playing", 1200));
+            Assert.True(d.StepUntil(() => (bool)Field(Level, "player_dead") || Mode(Level) != "Playing", 1200));
         }
 
         [Fact]
@@ -96,7 +83,7 @@ namespace Rocketgirl.Tests
             int lives = Lives;
             Crash(pad);
             Assert.True(d.StepUntil(() => Lives == lives - 1, 600), "a crash costs a life");
-            Assert.Equal("Playing", Mode);
+            Assert.Equal("Playing", Mode(Level));
         }
 
         [Fact]
@@ -111,7 +98,7 @@ namespace Rocketgirl.Tests
             Assert.True(d.Run(() => MediaPlayer.PlayPosition.TotalSeconds) > 100);
             Assert.Equal(0, Lives); // at once, not by deaths
             Crash(pad);
-            Assert.True(d.StepUntil(() => Mode == "GameOver", 600));
+            Assert.True(d.StepUntil(() => Mode(Level) == "GameOver", 600));
             Assert.Equal("WANT MORE? Buy the full game today!", Label(level, "pauseLabel"));
             ToTitle();
         }
@@ -144,7 +131,7 @@ namespace Rocketgirl.Tests
             AssertSong(Song3);
             SetField(level, "score", 4321);
             Seek(179.5);
-            Assert.True(d.StepUntil(() => Mode == "LevelComplete", 600));
+            Assert.True(d.StepUntil(() => Mode(Level) == "LevelComplete", 600));
             Assert.Equal("LEVEL FINISHED!", Label(level, "pauseLabel"));
             var ending = Screen<EndingScreen>();
             Assert.True(d.StepUntil(() => ending.Enabled, 1200), "the ending follows level 3");
@@ -165,9 +152,9 @@ namespace Rocketgirl.Tests
                 var level = Play(1);
                 int lives = Lives;
                 Seek(179.5);
-                Assert.True(d.StepUntil(() => Mode == "LevelComplete", 600));
+                Assert.True(d.StepUntil(() => Mode(Level) == "LevelComplete", 600));
                 Assert.Equal(lives, Lives); // the full game has no trial wall at 100 s
-                Assert.True(d.StepUntil(() => (int)Field(level, "level") == 2 && Mode == "Playing", 1200), "level 2 follows");
+                Assert.True(d.StepUntil(() => (int)Field(level, "level") == 2 && Mode(Level) == "Playing", 1200), "level 2 follows");
                 Assert.True(level.Enabled);
                 Assert.True(HighScoreData.LoadHighScores().IsLevelUnlocked[2], "level 2 unlocked in the save");
                 AssertSong(Song2);
@@ -215,7 +202,7 @@ namespace Rocketgirl.Tests
             var pad = Pad();
             SetField(level, "lives", 0);
             Crash(pad);
-            Assert.True(d.StepUntil(() => Mode == "GameOver", 600));
+            Assert.True(d.StepUntil(() => Mode(Level) == "GameOver", 600));
             Assert.Equal("GAME OVER", Label(level, "pauseLabel"));
             Assert.True(d.StepUntil(() => Screen<LevelSelectScreen>().Enabled, 600), "game over goes back to level select");
             Assert.False(level.Enabled);
@@ -225,7 +212,7 @@ namespace Rocketgirl.Tests
 
             // Next play shows it; quitting with a lower score keeps it.
             d.Press(Keys.Enter);
-            Assert.True(d.StepUntil(() => level.Enabled && Mode == "Playing", 1200));
+            Assert.True(d.StepUntil(() => level.Enabled && Mode(Level) == "Playing", 1200));
             d.Step(2);
             Assert.Equal("HI " + high, Label(level, "highScoreLabel"));
             d.Press(Keys.Escape);

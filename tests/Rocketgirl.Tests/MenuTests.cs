@@ -42,15 +42,6 @@ namespace Rocketgirl.Tests
             return LevelSelect;
         }
 
-        /// <summary>Writes the save file with these levels unlocked.</summary>
-        static void Save(params int[] unlocked)
-        {
-            var data = new HighScoreData(10);
-            foreach (int level in unlocked)
-                data.IsLevelUnlocked[level] = true;
-            HighScoreData.SaveHighScores(data);
-        }
-
         /// <summary>Leaves the game as a fresh one: at the title, level 1 unlocked and chosen.</summary>
         void Restore()
         {

@@ -45,8 +45,6 @@ namespace Rocketgirl.Tests
             ToTitle();
         }
 
-        protected static string Mode(GameLevelScreen level) => Field(level, "gameMode").ToString();
-
         /// <summary>From the title to level n as the level select hands over, then the song seeked to `at` seconds.</summary>
         internal GameLevelScreen StartLevel(int n, double at = 0)
         {
@@ -59,7 +57,7 @@ namespace Rocketgirl.Tests
             var level = Screen<GameLevelScreen>();
             Assert.True(d.StepUntil(() => level.Enabled && Mode(level) == "Playing", 1200));
             if (at > 0)
-                d.Run(() => MediaPlayer.Play(MediaPlayer.Queue.ActiveSong, TimeSpan.FromSeconds(at)));
+                Seek(at);
             d.Step(3);
             return level;
         }

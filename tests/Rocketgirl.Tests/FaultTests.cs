@@ -35,10 +35,16 @@ namespace Rocketgirl.Tests
             var level = StartLevel(1, 8);
             var shooters = ((List<Sprite>)Field(level, "shooters")).Cast<AnimatedSprite>().ToList();
             var bolt = (Sprite)Field(level, "lightningBolt");
-            Assert.True(d.StepUntil(() => shooters.Any(s => s.Enabled && !s.IsDead), 600));
-            UpdateWithLoadedDice(level, 120, 0); // the 1-in-120 chance comes up, but the shooter is within the maximum
-            Assert.False(bolt.Enabled);
-            var shooter = shooters.Single(s => s.Enabled && !s.IsDead);
+            AnimatedSprite shooter = null;
+            // A shooter may also crash into an enemy or a rock in that update; the next one is taken then.
+            for (int tries = 0; shooter == null && tries < 5; tries++)
+            {
+                Assert.True(d.StepUntil(() => shooters.Any(s => s.Enabled && !s.IsDead), 600));
+                UpdateWithLoadedDice(level, 120, 0); // the 1-in-120 chance comes up, but the shooter is within the maximum
+                Assert.False(bolt.Enabled);
+                shooter = shooters.SingleOrDefault(s => s.Enabled && !s.IsDead);
+            }
+            Assert.NotNull(shooter);
             Seek(16.5);
             var struckAt = shooter.Position / new Vector2(1280, 720) * 40 - new Vector2(20); // in the bolt's -20..20 space
             UpdateWithLoadedDice(level, 120, 0);

@@ -1686,9 +1686,10 @@ namespace RighteousRocket
         {
             for (int i = 0; i < 5; ++i)
             {
-                // No null check here, so this relies on the smoking pool (50) never being
-                // exhausted by 5-piece bursts.
+                // The pool gives none back while every smoking shrapnel is still in use.
                 Sprite shrapnel = nextSpriteFromArray(this.smokingShrapnels);
+                if (shrapnel == null)
+                    continue;
                 shrapnel.Acceleration = new Vector2(-ScreenDimensions.Width / 100, this.difficulty_player_gravity);
                 shrapnel.Alpha = 1.0F;
                 shrapnel.Enabled = true;
@@ -3077,9 +3078,9 @@ namespace RighteousRocket
                                     newSprite.Scale = this.foregroundShooterSprite.Scale;
                                     newSprite.ScaleVelocity = -newSprite.Scale / 3;
                                     // The shot shrinks to zero over 3 s (ScaleVelocity =
-                                    // -scale/3), so dividing the gap by that rate makes it reach
+                                    // -scale/3), so dividing the gap by those 3 s makes it reach
                                     // the head exactly as it vanishes.
-                                    newSprite.Velocity = (this.trex.HeadPosition + new Vector2(200, 0) - newSprite.Position) / -newSprite.ScaleVelocity;
+                                    newSprite.Velocity = (this.trex.HeadPosition + new Vector2(200, 0) - newSprite.Position) / 3;
                                     newSprite.Visible = true;
                                 }
                                 Sprite newSprite2 = nextSpriteFromArray(this.foregroundShooterShots);
@@ -3282,7 +3283,7 @@ namespace RighteousRocket
                                         newSprite.AlphaVelocity = -1;
                                         newSprite.Color = this.effect_lasershow_color;
                                         newSprite.Enabled = true;
-                                        newSprite.Position = target + (origin / 2);
+                                        newSprite.Position = (origin + target) / 2;
                                         newSprite.Rotation = (float)Math.Atan2(diff.Y, diff.X);
                                         newSprite.Scale = 1;
                                         // The white pixel is scaled to twice the beam length;
@@ -3313,7 +3314,7 @@ namespace RighteousRocket
                                         newSprite.AlphaVelocity = -1;
                                         newSprite.Color = this.effect_lasershow_alt_color;
                                         newSprite.Enabled = true;
-                                        newSprite.Position = target + (origin / 2);
+                                        newSprite.Position = (origin + target) / 2;
                                         newSprite.Rotation = (float)Math.Atan2(diff.Y, diff.X);
                                         newSprite.Scale = 1;
                                         newSprite.ScaleX = diff.Length() * 2;
@@ -3344,9 +3345,8 @@ namespace RighteousRocket
                                     {
                                         sprite.Color = this.effect_locusts_color;
                                         sprite.Enabled = true;
-                                        // The Y range reuses the X bounds, so the spawn height
-                                        // spreads over the width range.
-                                        sprite.Position = new Vector2(ScreenDimensions.MaxX + (sprite.Width / 2), Randomizer.NextFloat(ScreenDimensions.MinX, ScreenDimensions.MaxX));
+                                        // The spawn height spans the screen's height.
+                                        sprite.Position = new Vector2(ScreenDimensions.MaxX + (sprite.Width / 2), Randomizer.NextFloat(ScreenDimensions.MinY, ScreenDimensions.MaxY));
                                         sprite.Scale = Randomizer.NextFloat(0.5F, 1.0F);
                                         sprite.Acceleration = new Vector2(0, Randomizer.NextFloat(-10, 10));
                                         sprite.Velocity = new Vector2(this.difficulty_world_speed_x * 2 * sprite.Scale, Randomizer.NextFloat(-20, 20));
@@ -4269,6 +4269,7 @@ namespace RighteousRocket
                                                     {
                                                         newSprite.Color = shooter.ShotColor;
                                                         newSprite.FrameIndex = 4;
+                                                        newSprite.IsBumper = true;
                                                         newSprite.Position = shooter.Position;
                                                         newSprite.RotationVelocity = 0.5F;
                                                         newSprite.Scale = 1;
@@ -4548,7 +4549,7 @@ namespace RighteousRocket
                                     }
                                 }
                             }
-                            if (this.trex.Enabled && this.trexDidAppear)
+                            if (this.trex.Enabled && this.trexDidAppear && this.effect_trex)
                             {
                                 // Spring toward the proxy (a tenth of the X gap, a twentieth of
                                 // the Y gap) with the X position capped at 400 px from the left
@@ -4559,7 +4560,8 @@ namespace RighteousRocket
                                     this.trex.Position = new Vector2(ScreenDimensions.MinX + 400, this.trex.Position.Y);
                                 }
                             }
-                            if (this.trex.Enabled)
+                            // While leaving, the T-Rex keeps the exit acceleration set above.
+                            if (this.trex.Enabled && this.effect_trex)
                             {
                                 this.trex.Acceleration = new Vector2(this.trex.Velocity.X * -2, this.trex.Velocity.Y * -2);
                             }

@@ -12,7 +12,7 @@ namespace RighteousRocket
     {
         /// <summary>
         /// Empty until the first Update, so gamepad queries before that throw KeyNotFoundException
-        /// from the dictionary lookup.
+        /// from the dictionary lookup. The previous states start with every pad released.
         /// </summary>
         private Dictionary<PlayerIndex, GamePadState> gamePadStates = new Dictionary<PlayerIndex, GamePadState>();
         private KeyboardState newKeyboardState;
@@ -21,6 +21,10 @@ namespace RighteousRocket
 
         public InputManager(Game game) : base(game)
         {
+            for (PlayerIndex playerIndex = PlayerIndex.One; playerIndex <= PlayerIndex.Four; playerIndex++)
+            {
+                oldGamePadStates[playerIndex] = new GamePadState();
+            }
         }
 
         public override void Initialize()
@@ -137,8 +141,8 @@ namespace RighteousRocket
             oldKeyboardState = newKeyboardState;
             newKeyboardState = Keyboard.GetState();
 
-            // On the first call the dictionary is empty, so no previous gamepad state exists until
-            // the second Update.
+            // On the first call the dictionary is empty, so the previous gamepad states stay the
+            // released ones set at construction until the second Update.
             foreach (PlayerIndex playerIndex in gamePadStates.Keys)
             {
                 oldGamePadStates[playerIndex] = gamePadStates[playerIndex];

@@ -105,13 +105,14 @@ namespace RighteousRocket
       }
       for (int i = 10; i <= 20; ++i)
       {
+        // Aim pose n is image n + 1, as in frames 0-29.
         for (int j=1; j <= 3; ++j)
         {
-          girl.AddFrame("shooter1_" + i.ToString("D4"));
+          girl.AddFrame("shooter1_" + (i + 1).ToString("D4"));
         }
         for (int j=2; j >= 1; --j)
         {
-          girl.AddFrame("shooter1_" + i.ToString("D4"));
+          girl.AddFrame("shooter1_" + (i + 1).ToString("D4"));
         }
       }
 
@@ -263,9 +264,9 @@ namespace RighteousRocket
       }
       else
       {
-        // Stops on the last death frame, 59 or 234, so the animation holds instead of running past
+        // Stops on the last death frame, 89 or 234, so the animation holds instead of running past
         // the block.
-        if ((GirlIndex == 1) && (girl.FrameIndex >= 59))
+        if ((GirlIndex == 1) && (girl.FrameIndex >= 89))
         {
           girl.FrameIndexVelocity = 0.0f;
         }

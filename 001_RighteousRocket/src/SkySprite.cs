@@ -90,7 +90,7 @@ namespace RighteousRocket
 					cloud.Position = new Vector2(ScreenDimensions.MaxX + cloud.Width / 2f, Randomizer.NextFloat(ScreenDimensions.MinY + ScreenDimensions.Height * 0.25f, ScreenDimensions.MinY + ScreenDimensions.Height * 0.45f));
 					// Speed scales with cloud size, so larger clouds move faster.
 					cloud.Velocity = new Vector2(WorldSpeedX * cloud.Scale, 0);
-					cloud.Depth = CloudDepth - Scale * 0.0001f + Randomizer.NextFloat(0, 0.00009f);
+					cloud.Depth = CloudDepth - cloud.Scale * 0.0001f + Randomizer.NextFloat(0, 0.00009f);
 					cloud.Visible = true;
 				}
 			}

@@ -24,11 +24,15 @@ namespace RighteousRocket
             get
             {
                 // The box corners come from offsets rotated with the sprite: 150 units at angle
-                // Rotation+4.8 rad for Min and 60 units at Rotation+0.2 rad for Max.
+                // Rotation+4.8 rad and 60 units at Rotation+0.2 rad; each axis takes the smaller of
+                // the two as Min.
                 boundingBox.Min.X = Position.X + (float)Math.Cos(Rotation + 4.8f) * 150f;
                 boundingBox.Min.Y = Position.Y + (float)Math.Sin(Rotation + 4.8f) * 150f;
                 boundingBox.Max.X = Position.X + (float)Math.Cos(Rotation + 0.2f) * 60f;
                 boundingBox.Max.Y = Position.Y + (float)Math.Sin(Rotation + 0.2f) * 60f;
+                Vector3 corner = boundingBox.Min;
+                boundingBox.Min = Vector3.Min(corner, boundingBox.Max);
+                boundingBox.Max = Vector3.Max(corner, boundingBox.Max);
                 return boundingBox;
             }
         }

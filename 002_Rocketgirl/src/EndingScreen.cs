@@ -146,6 +146,7 @@ namespace Rocketgirl
             }
 
             this.levelComponents.Clear();
+            this.puffs.Clear();
 
 
             // Stop the pre-existing song

@@ -122,7 +122,7 @@ namespace Rocketgirl
                     case F14CloseupSpriteMode.Untilting: return true;
                     // While the jump animation is still running the jet counts as chasing; once it
                     // stops, IsPiggyback takes over.
-                    case F14CloseupSpriteMode.JumpingGirl: return FrameIndexVelocity != 0;
+                    case F14CloseupSpriteMode.JumpingGirl: return jumpingGirl.FrameIndexVelocity != 0;
                     default: return false;
                 }
             }
@@ -487,8 +487,8 @@ namespace Rocketgirl
                         jumpingGirl.IsActive = false;
                         jumpingGirl.Velocity = Vector2.Zero;
                         jumpingGirl.Position = GameLevelScreen.PlayerPosition + new Vector2(
-                            (float)Math.Cos(GameLevelScreen.PlayerRotation) * GIRL_MOUNT_OFFSET_X * jumpingGirl.Scale,
-                            (float)Math.Sin(GameLevelScreen.PlayerRotation) * GIRL_MOUNT_OFFSET_Y * jumpingGirl.Scale);
+                            (float)(Math.Cos(GameLevelScreen.PlayerRotation) * GIRL_MOUNT_OFFSET_X - Math.Sin(GameLevelScreen.PlayerRotation) * GIRL_MOUNT_OFFSET_Y) * jumpingGirl.Scale,
+                            (float)(Math.Sin(GameLevelScreen.PlayerRotation) * GIRL_MOUNT_OFFSET_X + Math.Cos(GameLevelScreen.PlayerRotation) * GIRL_MOUNT_OFFSET_Y) * jumpingGirl.Scale);
                         jumpingGirl.Rotation = GameLevelScreen.PlayerRotation;
                         mode = F14CloseupSpriteMode.PiggyBack;
                     }
@@ -561,9 +561,9 @@ namespace Rocketgirl
                     if (FrameIndexVelocity == 0)
                     {
                         float oldFrameIndex = FrameIndex;
-                        // Tilted pose from rotation: with Rotation at zero this gives 89, and the
-                        // change per radian has the opposite sign to chasing.
-                        FrameIndex = FRAME_TILTED_START + 19 + 10 * (Rotation / (float)(Math.PI / 120));
+                        // Tilted pose from rotation: with Rotation at zero this gives the level pose
+                        // 80, and the change per radian has the opposite sign to chasing.
+                        FrameIndex = FRAME_TILTED_START + 10 + 10 * (Rotation / (float)(Math.PI / 120));
                         FrameIndex = MathHelper.Clamp(FrameIndex, oldFrameIndex - timeStep, oldFrameIndex + timeStep);
                         if (Randomizer.OneIn(60))
                         {
@@ -586,9 +586,8 @@ namespace Rocketgirl
                     {
                         Untilt();
                     }
-                    // Losing CanTilt cuts the tilted phase short; Untilt may be called twice in
-                    // the same frame.
-                    if (!CanTilt)
+                    // Losing CanTilt cuts the tilted phase short.
+                    else if (!CanTilt)
                         Untilt();
 
                     break;
@@ -659,11 +658,11 @@ namespace Rocketgirl
 
                         TargetScale = 2f;
                         Scale = 1f;
-                        ScaleVelocity = 0f;
+                        ScaleVelocity = (TargetScale - Scale) / temp;
 
                         TargetPosition = new Vector2(512, 1232);
                         // Constant velocity that reaches TargetPosition in temp = 2 s, with no
-                        // spring pull.
+                        // spring pull; the scale reaches TargetScale in the same time.
                         Velocity = (TargetPosition - Position) / temp;
                         Visible = true;
                     }

@@ -226,6 +226,8 @@ namespace Rocketgirl
 		{
 			for (int i = 0; i < 5; i++) {
 				Sprite shrapnel = nextSpriteFromArray (smokingShrapnels);
+				if (shrapnel == null)
+					continue;
 				shrapnel.Acceleration = new Vector2 (-12.8f, difficulty_player_gravity);
 				shrapnel.Alpha = 1;
 				shrapnel.Enabled = true;

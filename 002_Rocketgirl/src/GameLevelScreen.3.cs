@@ -1490,9 +1490,8 @@ namespace Rocketgirl
 												
 												locust.Enabled = true;
 												
-												// The spawn height goes up to 1280, beyond the
-												// 720-high screen, so some locusts begin below view.
-												locust.Position = new Vector2(ScreenDimensions.Width + locust.Width / 2, Randomizer.NextFloat(0, 1280));
+												// The spawn height spans the screen's height.
+												locust.Position = new Vector2(ScreenDimensions.Width + locust.Width / 2, Randomizer.NextFloat(0, ScreenDimensions.Height));
 												
 												locust.Scale = Randomizer.NextFloat(0.5f, 1.0f);
 												
@@ -1699,7 +1698,7 @@ namespace Rocketgirl
 											// of the T. rex's head divided by the shrink time. The
 											// scale reaches zero after 3 time units (Scale/3 per
 											// unit), so the shot arrives as it vanishes.
-											sprite.Velocity = (trex.HeadPosition + new Vector2(200f, 0) - sprite.Position) / -sprite.ScaleVelocity;
+											sprite.Velocity = (trex.HeadPosition + new Vector2(200f, 0) - sprite.Position) / 3;
 											
 											sprite.Visible = true;
 										}
@@ -2211,9 +2210,8 @@ namespace Rocketgirl
 										
 										sprite.Enabled = true;
 										
-										// Sets the position to b + a/2, which is not the a–b
-										// midpoint; the beam is centred from this value.
-										sprite.Position = b + (a / 2);
+										// The beam is centred on the a–b midpoint.
+										sprite.Position = (a + b) / 2;
 										sprite.Rotation = (float)Math.Atan2(vector.Y, vector.X);
 										
 										sprite.Scale = 1;
@@ -2256,7 +2254,7 @@ namespace Rocketgirl
 										
 										sprite.Enabled = true;
 										
-										sprite.Position = b + (a / 2);
+										sprite.Position = (a + b) / 2;
 										sprite.Rotation = (float)Math.Atan2(vector.Y, vector.X);
 										
 										sprite.Scale = 1;
@@ -3105,6 +3103,8 @@ namespace Rocketgirl
 											enemySpriteMulti.Color = sprite.ShotColor;
 											
 											enemySpriteMulti.FrameIndex = 4;
+											
+											enemySpriteMulti.IsBumper = true;
 											
 											enemySpriteMulti.Position = sprite.Position;
 											

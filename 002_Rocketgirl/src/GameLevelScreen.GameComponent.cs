@@ -490,9 +490,13 @@ namespace Rocketgirl
                 MediaPlayer.Play(backgroundMusic);
 
             // The current stage's deferred sprites load on a pool thread so play and the fade
-            // start without waiting for them.
+            // start without waiting for them. The pool thread walks a copy of its own, and the
+            // stage's list is emptied here, so later stage starts skip it.
             if (componentsToBackgroundInitialize.ContainsKey(level))
-                System.Threading.ThreadPool.QueueUserWorkItem(StartLevelBackgroundTask, componentsToBackgroundInitialize[level]);
+            {
+                System.Threading.ThreadPool.QueueUserWorkItem(StartLevelBackgroundTask, new List<Sprite>(componentsToBackgroundInitialize[level]));
+                componentsToBackgroundInitialize[level].Clear();
+            }
 
             // FadeOut on a black fader clears the black overlay over 2 seconds, giving the fade-in
             // into the stage.
@@ -502,8 +506,7 @@ namespace Rocketgirl
 
         /// <summary>
         /// Takes object so it fits the thread pool's callback shape; every item in the list must be
-        /// an AnimatedSprite or the cast in the loop throws. The list is cleared afterwards so
-        /// later stage starts skip it.
+        /// an AnimatedSprite or the cast in the loop throws. The list is cleared afterwards.
         /// </summary>
         private void StartLevelBackgroundTask(object arg)
         {

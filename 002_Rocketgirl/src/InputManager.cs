@@ -27,8 +27,9 @@ namespace Rocketgirl
 		MouseState oldMouseState;
 
 		/// <summary>
-		/// Pads are read only in Update, so these maps are empty until the first Update; any Did*
-		/// query on a pad before then throws KeyNotFoundException.
+		/// Pads are read only in Update, so the new map is empty until the first Update; any Did*
+		/// query on a pad before then throws KeyNotFoundException. The old map starts with every
+		/// pad released.
 		/// </summary>
 		Dictionary<PlayerIndex, GamePadState> gamePadStates =
 			new Dictionary<PlayerIndex, GamePadState>();
@@ -38,6 +39,8 @@ namespace Rocketgirl
 		public InputManager(Game game)
 			: base(game)
 		{
+			for (PlayerIndex playerIndex = PlayerIndex.One; playerIndex <= PlayerIndex.Four; playerIndex++)
+				oldGamePadStates[playerIndex] = new GamePadState();
 		}
 
 		public override void Initialize()

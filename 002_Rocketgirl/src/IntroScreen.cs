@@ -58,13 +58,20 @@ namespace Rocketgirl
             this.titleBackground.Visible = false;
             base.components.Add(this.titleBackground);
 
+            this.titleGirl = new Sprite(base.Game, "alt_title_girl");
+            this.titleGirl.Depth = DEPTH_TITLE_TEXT;
+            this.titleGirl.Position = new Vector2(200f, 700f);
+            this.titleGirl.Scale = 1f;
+            this.titleGirl.Visible = false;
+            base.components.Add(this.titleGirl);
+
             this.screenFader = new ScreenFader(base.Game);
             this.screenFader.Depth = 0.1f;
             this.screenFader.FadeOut(2f);
             base.components.Add(this.screenFader);
 
-            // Only the components added so far (title text, background, fader) load through the
-            // screen's own content manager, so Deactivate can unload them; later components do
+            // Only the components added so far (title text, background, girl, fader) load through
+            // the screen's own content manager, so Deactivate can unload them; later components do
             // not.
             foreach (Sprite sprite in components)
             {
@@ -144,6 +151,7 @@ namespace Rocketgirl
         {
             SpriteFont scoreFont = base.Game.Content.Load<SpriteFont>("ScoreFont");
             SpriteFont regularFont = base.Game.Content.Load<SpriteFont>("RegularFont");
+            this.texture_instructions = this.contentManager.Load<Texture2D>("instructions");
             this.introSong = base.Game.Content.Load<Song>("songs\\AE_036AP-01_GARAGE_5");
             this.loadingLabel = new TextHelper(regularFont, "loading", this.titleText.Position + new Vector2(-30f, 48f), TextAlignment.TopLeft, 1f, Color.White);
             this.loadingLabel.Depth = DEPTH_LOADING_LABEL;

@@ -123,11 +123,11 @@ namespace Rocketgirl
 
         public void Activate()
         {
-            // Clamps StartLevel into 1..NUM_LEVELS-1 (1..2 with 3 levels); this also turns the -1
+            // Clamps StartLevel into 1..NUM_LEVELS (1..3 with 3 levels); this also turns the -1
             // that back() sets into 1.
-            if (MyGame.StartLevel >= NUM_LEVELS)
+            if (MyGame.StartLevel > NUM_LEVELS)
             {
-                MyGame.StartLevel = NUM_LEVELS - 1;
+                MyGame.StartLevel = NUM_LEVELS;
             }
             if (MyGame.StartLevel < 1)
             {

@@ -98,16 +98,17 @@ namespace Rocketgirl
 
 
             // Frames 90-144 hold poses 10-20 five times each (1,2,3,2,1 pattern), so Update can
-            // pick index 90 + (pose-10)*5 + cycle to animate those poses.
+            // pick index 90 + (pose-10)*5 + cycle to animate those poses. Pose n is image n + 1,
+            // as in frames 0-29.
             for (int i = 10; i <= 20; i++)
             {
                 for (int j = 1; j <= 3; j++)
                 {
-                    girl.AddFrame("shooter1_" + i.ToString("D4"));
+                    girl.AddFrame("shooter1_" + (i + 1).ToString("D4"));
                 }
                 for (int j = 2; j >= 1; j--)
                 {
-                    girl.AddFrame("shooter1_" + i.ToString("D4"));
+                    girl.AddFrame("shooter1_" + (i + 1).ToString("D4"));
                 }
             }
 

@@ -94,7 +94,7 @@ namespace Rocketgirl
                     cloud.Velocity = new Vector2(WorldSpeedX * cloud.Scale, 0);
                     // The small random term, under 0.0001, keeps clouds from sharing an exact
                     // depth so their draw order stays stable.
-                    cloud.Depth = CloudDepth - Scale * 0.0001f + Randomizer.NextFloat(0, 0.00009f);
+                    cloud.Depth = CloudDepth - cloud.Scale * 0.0001f + Randomizer.NextFloat(0, 0.00009f);
                     cloud.Visible = true;
                 }
             }

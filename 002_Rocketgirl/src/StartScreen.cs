@@ -268,6 +268,8 @@ namespace Rocketgirl
       contentManager.Unload();
       components.Clear();
       villains.Clear();
+      puffs.Clear();
+      backgrounds.Clear();
       Enabled = false;
       Visible = false;
     }

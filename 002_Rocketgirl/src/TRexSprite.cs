@@ -18,12 +18,15 @@ namespace Rocketgirl
         {
             get
             {
-                // Min and Max are corner points rotated with the sprite at 150 and 60 units from
-                // Position, so the box follows Rotation.
+                // The box spans two corner points rotated with the sprite at 150 and 60 units from
+                // Position, so it follows Rotation; each axis takes the smaller of the two as Min.
                 boundingBox.Min.X = Position.X + (float)Math.Cos(Rotation + 4.8f) * 150f;
                 boundingBox.Min.Y = Position.Y + (float)Math.Sin(Rotation + 4.8f) * 150f;
                 boundingBox.Max.X = Position.X + (float)Math.Cos(Rotation + 0.2f) * 60f;
                 boundingBox.Max.Y = Position.Y + (float)Math.Sin(Rotation + 0.2f) * 60f;
+                Vector3 corner = boundingBox.Min;
+                boundingBox.Min = Vector3.Min(corner, boundingBox.Max);
+                boundingBox.Max = Vector3.Max(corner, boundingBox.Max);
 
                 return boundingBox;
             }

@@ -89,7 +89,7 @@ namespace Rocketgirl {
 				Velocity = new Vector2(0f, 10f);
 			}
 			volcanoSoundEffect.Play();
-			// The shake stays on until every plume passes scale 7 in Update.
+			// The shake stays on until every plume passes scale 7 in Update, or until Reset.
 			MyGame.GlobalCamera2D.Jitter = new Vector2(10f, 10f);
 			MyGame.GlobalCamera2D.JitterEnabled = true;
 		}
@@ -117,6 +117,10 @@ namespace Rocketgirl {
 			didSmoke = false;
 			FrameIndex = 0f;
 			IsActive = false;
+			// An eruption cut short takes its shake with it.
+			if (isErupting) {
+				MyGame.GlobalCamera2D.JitterEnabled = false;
+			}
 			isErupting = false;
 			foreach (Sprite sprite in plumeSprites) {
 				sprite.IsActive = false;

@@ -106,6 +106,30 @@ namespace Rocketgirl.Tests
         }
 
         [Fact]
+        public void APadHeldAtTheFirstUpdateCountsAsPressedInBothFolders()
+        {
+            var pad = d.ConnectPad();
+            d.Hold(pad, Buttons.A);
+            d.Step();
+            try
+            {
+                d.Run(() =>
+                {
+                    var input = new InputManager(d.Game);
+                    var old = new RighteousRocket.InputManager(d.Game);
+                    input.Update(Gt(1 / 60.0));
+                    old.Update(Gt(1 / 60.0));
+                    Assert.True(input.DidPressButton(pad, Buttons.A) && input.DidSelect(pad));
+                    Assert.True(old.DidPressButton(pad, Buttons.A) && old.DidSelect(pad));
+                });
+            }
+            finally
+            {
+                d.ReleaseAll();
+            }
+        }
+
+        [Fact]
         public void TheCameraEasesTowardItsTargetAndKeepsItsViewOnTheScreen()
         {
             var camera = new Camera2d { Zoom = 2, ZoomTarget = 2, Pos = new Vector2(640, 360), PositionTarget = new Vector2(1000, 300) };

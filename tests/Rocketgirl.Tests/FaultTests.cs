@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using GarbebexLib;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Media;
@@ -8,7 +9,10 @@ using Xunit;
 
 namespace Rocketgirl.Tests
 {
-    /// <summary>The faults of the first commit mended in 89df75b (issue 6): each test fails without its mend.</summary>
+    /// <summary>
+    /// The faults of the first commit mended in 89df75b (issue 6) and after the review of the given files (issues 11
+    /// and 12): each test fails without its mend.
+    /// </summary>
     public class FaultTests : RulesTest
     {
         public FaultTests(GameDriver driver) : base(driver) { }
@@ -120,5 +124,115 @@ namespace Rocketgirl.Tests
             Assert.Equal("HI 5678", ((TextHelper)Field(ending, "highScoreLabel")).FontText);
             ToTitle();
         }
+
+        [Fact]
+        public void SmokeWithEveryPooledPieceInUseIsLeftOut() => d.Run(() =>
+        {
+            var level = Screen<GameLevelScreen>();
+            var pieces = (List<Sprite>)Field(level, "smokingShrapnels");
+            pieces.ForEach(p => p.Enabled = true);
+            try { typeof(GameLevelScreen).GetMethod("explodeWithSmoke", Any).Invoke(level, new object[] { new Vector2(400, 300) }); }
+            finally { pieces.ForEach(p => p.IsActive = false); }
+        });
+
+        [Fact]
+        public void ATiltedTRexKeepsAnUprightBoxInBothFolders() => d.Run(() =>
+        {
+            foreach (AnimatedSprite trex in new AnimatedSprite[] { new TRexSprite(d.Game), new RighteousRocket.TRexSprite(d.Game) })
+            {
+                trex.Position = new Vector2(400, 400);
+                trex.Rotation = 0.5f; // within the ±45° it is held to
+                var box = trex.BoundingBox;
+                Assert.True(box.Min.X <= box.Max.X && box.Min.Y <= box.Max.Y);
+                Assert.True(box.Intersects(new BoundingBox(new Vector3(460, 350, 0), new Vector3(470, 360, 0))));
+            }
+        });
+
+        [Fact]
+        public void ResettingAnEruptingVolcanoStopsItsShake() => d.Run(() =>
+        {
+            var volcano = new VolcanoSprite(d.Game);
+            volcano.Initialize();
+            volcano.Erupt();
+            Assert.True(MyGame.GlobalCamera2D.JitterEnabled);
+            volcano.Reset();
+            Assert.False(MyGame.GlobalCamera2D.JitterEnabled);
+        });
+
+        [Fact]
+        public void AShooterShowsEachAimPoseOnceInOrderAndPlaysItsWholeDeath() => d.Run(() =>
+        {
+            // Frames 90-144 stand in for aim poses 10-20, five frames a pose, and must show the same images.
+            foreach (AnimatedSprite shooter in new AnimatedSprite[] { new ShooterSprite(d.Game), new RighteousRocket.ShooterSprite(d.Game) })
+            {
+                var names = Frames(Girl(shooter));
+                for (int pose = 10; pose <= 20; pose++)
+                    for (int copy = 0; copy < 5; copy++)
+                        Assert.Equal(names[pose], names[90 + (pose - 10) * 5 + copy]);
+            }
+            // 001's first girl dies over frames 30-89.
+            var old = new RighteousRocket.ShooterSprite(d.Game);
+            old.Kill();
+            for (int i = 0; i < 300; i++)
+                old.Update(Gt(1 / 60.0));
+            Assert.Equal(89f, Girl(old).FrameIndex);
+        });
+
+        [Fact]
+        public void TheCloseupJetTiltsLevelHandsTheGirlOverAndDivesAway() => d.Run(() =>
+        {
+            F14CloseupSprite Chasing()
+            {
+                var jet = new F14CloseupSprite(d.Game) { DepthBack = 0.5f, DepthFront = 0.05f };
+                jet.Initialize();
+                jet.Show();
+                jet.Update(Gt(3));
+                jet.Update(Gt(1 / 60.0));
+                Assert.Equal("Chasing", JetMode(jet));
+                return jet;
+            }
+            void Step(F14CloseupSprite jet, int updates) { for (int i = 0; i < updates; i++) jet.Update(Gt(1 / 60.0)); }
+
+            // Tilted and level, it holds the level pose, frame 80 of 70-89.
+            var tilting = Chasing();
+            tilting.CanTilt = true;
+            SetField(tilting, "modeTime", TimeSpan.FromSeconds(11));
+            Step(tilting, 1);
+            Assert.Equal("Tilting", JetMode(tilting));
+            for (int i = 0; i < 200 && JetMode(tilting) != "Tilted"; i++)
+                Step(tilting, 1);
+            Assert.Equal(80f, tilting.FrameIndex);
+            for (int i = 0; i < 10; i++)
+            {
+                tilting.Velocity = Vector2.Zero;
+                tilting.TargetPosition = tilting.Position;
+                Step(tilting, 1);
+            }
+            Assert.Equal(80f, tilting.FrameIndex);
+
+            // While the girl is in the air it still chases; once she lands it carries her piggyback.
+            var jumping = Chasing();
+            jumping.Jump();
+            for (int i = 0; i < 400 && JetMode(jumping) != "JumpingGirl"; i++)
+                Step(jumping, 1);
+            Assert.True(jumping.IsChasing && !jumping.IsPiggyback);
+            for (int i = 0; i < 400 && JetMode(jumping) != "PiggyBack"; i++)
+                Step(jumping, 1);
+            Assert.True(jumping.IsPiggyback && !jumping.IsChasing);
+
+            // Leaving, it dives off the bottom, growing to twice its size in 2 s, then falls faster.
+            var leaving = Chasing();
+            leaving.Exit();
+            for (int i = 0; i < 600 && JetMode(leaving) != "Exiting2"; i++)
+                Step(leaving, 1);
+            Step(leaving, 130);
+            Assert.Equal(2f, leaving.Scale, 1);
+            Assert.Equal(new Vector2(0, 100), leaving.Acceleration);
+        });
+
+        const BindingFlags Any = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
+        static string JetMode(F14CloseupSprite jet) => Field(jet, "mode").ToString();
+        static AnimatedSprite Girl(AnimatedSprite shooter) => (AnimatedSprite)shooter.GetType().GetField("girl", Any).GetValue(shooter);
+        static List<string> Frames(AnimatedSprite sprite) => (List<string>)typeof(AnimatedSprite).GetField("frameNames", Any).GetValue(sprite);
     }
 }

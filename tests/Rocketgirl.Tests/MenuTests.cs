@@ -90,6 +90,35 @@ namespace Rocketgirl.Tests
         }
 
         [Fact]
+        public void EachVisitToTheTitleSmokesFromItsOwnPuffs()
+        {
+            ToTitle();
+            var title = ToTitle();
+            var puffs = (List<Sprite>)Field(title, "puffs");
+            Assert.Equal(200, puffs.Count);
+            Assert.Equal(4, ((List<Sprite>)Field(title, "backgrounds")).Count);
+            Assert.True(d.StepUntil(() => puffs.Any(p => p.Enabled), 10));
+            Assert.All(puffs, p => Assert.Contains(p, title.components));
+        }
+
+        /// <summary>The loading show's scenes 2 and 5 as its clock reaches them (the game's load ends the intro first).</summary>
+        [Fact]
+        public void TheIntrosGirlAndInstructionsAreThereForTheirScenes() => d.Run(() =>
+        {
+            foreach (var (scene, seconds) in new[] { (1, 9.0), (4, 17.0) })
+            {
+                var intro = new IntroScreen(d.Game);
+                intro.Initialize();
+                SetField(intro, "didBackgroundInitialize", true);
+                SetField(intro, "sceneIndex", scene);
+                SetField(intro, "timeSinceBoot", TimeSpan.FromSeconds(seconds));
+                intro.Update(new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(1 / 60.0)));
+                if (scene == 4)
+                    Assert.NotNull(Field(intro, "texture"));
+            }
+        });
+
+        [Fact]
         public void TitleEscapeAsksToExitWhereNoStaysAndYesExits()
         {
             int exits = 0;
@@ -250,8 +279,8 @@ namespace Rocketgirl.Tests
         public void LevelSelectClampsTheStartLevelIntoItsRange()
         {
             Save(1, 2, 3);
-            var select = ToLevelSelect(7); // above the last level: clamped to NUM_LEVELS - 1, as its comment says
-            Assert.Equal((2, 1), (MyGame.StartLevel, Selected(select)));
+            var select = ToLevelSelect(7); // above the last level: clamped to it
+            Assert.Equal((3, 2), (MyGame.StartLevel, Selected(select)));
             Restore();
         }
 
@@ -275,8 +304,8 @@ namespace Rocketgirl.Tests
         }
 
         /// <summary>
-        /// A hand's click holds the button for several updates. The title reads the button's level, not its press
-        /// (StartScreen.cs:381), so the same click that skips the intro also starts the game. Fails: a fault in the game.
+        /// A hand's click holds the button for several updates; the title counts the frame it goes down, so the click
+        /// that skips the intro does not also start the game.
         /// </summary>
         [Fact]
         public void AClickHeldForAFewFramesDuringTheIntroOnlySkipsIt()

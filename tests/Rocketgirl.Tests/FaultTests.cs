@@ -232,7 +232,7 @@ namespace Rocketgirl.Tests
 
         const BindingFlags Any = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
         static string JetMode(F14CloseupSprite jet) => Field(jet, "mode").ToString();
-        static AnimatedSprite Girl(AnimatedSprite shooter) => (AnimatedSprite)shooter.GetType().GetField("girl", Any).GetValue(shooter);
+        static AnimatedSprite Girl(AnimatedSprite shooter) => (AnimatedSprite)Field(shooter, "girl");
         static List<string> Frames(AnimatedSprite sprite) => (List<string>)typeof(AnimatedSprite).GetField("frameNames", Any).GetValue(sprite);
     }
 }

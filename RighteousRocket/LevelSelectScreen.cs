@@ -150,7 +150,7 @@ namespace RighteousRocket
                         button.PositionOffset = button.Position;
                         // Tag carries the 1-based level number passed back through worldSelected.
                         button.Tag = x;
-                        button.ButtonPressed2 = new TextButton.ButtonPressedDelegate2(this.worldSelected);
+                        button.ButtonPressed = new TextButton.ButtonPressedDelegate(this.worldSelected);
                         button.Initialize();
                         this.components.Add(button);
                         this.buttons.Add(button);

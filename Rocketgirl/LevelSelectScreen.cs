@@ -171,7 +171,7 @@ namespace Rocketgirl
                         textButton.PositionOffset = textButton.Position;
                         textButton.SpriteBatch = ((MyGame)Game).spriteBatchOverlay;
                         textButton.Tag = level;
-                        textButton.ButtonPressed2 += new TextButton.ButtonPressedDelegate2(worldSelected);
+                        textButton.ButtonPressed += new TextButton.ButtonPressedDelegate(worldSelected);
                         textButton.Initialize();
                         components.Add(textButton);
                         buttons.Add(textButton);

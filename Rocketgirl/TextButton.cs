@@ -6,7 +6,7 @@ namespace Rocketgirl
 {
     /// <summary>
     /// A button with its text centred over it. It shows the pressed texture while selected, and
-    /// calls ButtonPressed2 when player one selects it while it is selected, or when the mouse
+    /// calls ButtonPressed when player one selects it while it is selected, or when the mouse
     /// clicks on it.
     /// </summary>
     public class TextButton : Sprite
@@ -14,9 +14,9 @@ namespace Rocketgirl
         /// <summary>
         /// wasTouch is true when the press came from the pointer.
         /// </summary>
-        public delegate void ButtonPressedDelegate2(TextButton button, bool wasTouch);
+        public delegate void ButtonPressedDelegate(TextButton button, bool wasTouch);
 
-        public ButtonPressedDelegate2 ButtonPressed2;
+        public ButtonPressedDelegate ButtonPressed;
 
         public int Tag { get; set; }
         public bool IsSelected { get; set; }
@@ -51,10 +51,10 @@ namespace Rocketgirl
             bool clicked = inputManager.DidClick() &&
                 BoundingBox.Contains(new Vector3(mouseState.X, mouseState.Y, 0)) != ContainmentType.Disjoint;
 
-            if (ButtonPressed2 != null && (clicked || IsSelected &&
+            if (ButtonPressed != null && (clicked || IsSelected &&
                 inputManager.DidSelect(LogicalGamer.GetPlayerIndex(LogicalGamerIndex.One))))
             {
-                ButtonPressed2(this, clicked);
+                ButtonPressed(this, clicked);
             }
             base.Update(gameTime);
         }

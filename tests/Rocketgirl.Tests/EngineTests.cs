@@ -179,7 +179,7 @@ namespace Rocketgirl.Tests
             Quiet();
             var presses = new List<bool>(); // wasTouch of each press
             var button = d.Run(() => new TextButton(d.Game, "level 1", "menu_button", "menu_button_pressed") { Position = new Vector2(640, 360) });
-            button.ButtonPressed2 += (_, wasTouch) => presses.Add(wasTouch);
+            button.ButtonPressed += (_, wasTouch) => presses.Add(wasTouch);
             try
             {
                 d.Run(() => d.Game.Components.Add(button));

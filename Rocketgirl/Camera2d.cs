@@ -64,7 +64,7 @@ namespace Rocketgirl
               Matrix.CreateTranslation(new Vector3(-_pos.X, -_pos.Y, 0)) *
                                         Matrix.CreateRotationZ(Rotation) *
                                         Matrix.CreateScale(new Vector3(Zoom, Zoom, 1)) *
-                                        Matrix.CreateTranslation(new Vector3(1280 * 0.5f, 720 * 0.5f, 0) + theJitter);
+                                        Matrix.CreateTranslation(new Vector3(ScreenDimensions.Width * 0.5f, ScreenDimensions.Height * 0.5f, 0) + theJitter);
             return _transform;
         }
 

@@ -84,8 +84,8 @@ namespace Rocketgirl
             this.loadingSprite.Depth = 0.0001f;
             this.loadingSprite.Enabled = false;
             this.loadingSprite.Position = new Vector2(ScreenDimensions.MidX, ScreenDimensions.MidY);
-            this.loadingSprite.ScaleX = 1280f;
-            this.loadingSprite.ScaleY = 720f;
+            this.loadingSprite.ScaleX = ScreenDimensions.Width;
+            this.loadingSprite.ScaleY = ScreenDimensions.Height;
             this.loadingSprite.SpriteBatch = game.spriteBatchOverlay;
             this.loadingSprite.Visible = false;
             base.components.Add(this.loadingSprite);

@@ -166,7 +166,7 @@ namespace Rocketgirl
                             "menu_button_pressed");
                         textButton.DebugName = "menu_button";
                         textButton.Depth = DEPTH_OVERLAY;
-                        textButton.Position = new Vector2((float)(0 + (x * 1.5f)),
+                        textButton.Position = new Vector2((0 + (x * 1.5f)),
                             BUTTON_POSITION_Y);
                         textButton.PositionOffset = textButton.Position;
                         textButton.SpriteBatch = ((MyGame)Game).spriteBatchOverlay;
@@ -185,7 +185,7 @@ namespace Rocketgirl
                             "menu_button_locked");
                         textButton.DebugName = "menu_button_locked";
                         textButton.Depth = DEPTH_OVERLAY;
-                        textButton.Position = new Vector2((float)(0 + (x * 1.5f)), BUTTON_POSITION_Y);
+                        textButton.Position = new Vector2((0 + (x * 1.5f)), BUTTON_POSITION_Y);
                         textButton.PositionOffset = textButton.Position;
                         textButton.SpriteBatch = ((MyGame)Game).spriteBatchOverlay;
                         textButton.Initialize();
@@ -199,7 +199,7 @@ namespace Rocketgirl
 
             // Pre-scrolls the row so the start level is already near its place, e.g. level 2 gives
             // -360.
-            positionOffset.X = (float)-((MyGame.StartLevel - 1) * BUTTON_WIDTH * 1.5f);
+            positionOffset.X = -((MyGame.StartLevel - 1) * BUTTON_WIDTH * 1.5f);
             // buttons is indexed from 0 and holds one entry per level, so level n is at n-1.
             buttons[MyGame.StartLevel - 1].IsSelected = true;
 
@@ -371,7 +371,7 @@ namespace Rocketgirl
                 }
                 // Alpha peaks at 0.5 when scale is 2.25 and is 0 at 2 and 2.5, so the jump back to
                 // 2.5 cannot be seen.
-                background.Alpha = (float)(0.25f - Math.Abs(background.Scale - 2.25f)) * 2f;
+                background.Alpha = (0.25f - Math.Abs(background.Scale - 2.25f)) * 2f;
             }
 
             base.Update(gameTime);

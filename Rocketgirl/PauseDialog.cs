@@ -151,7 +151,7 @@ namespace Rocketgirl
             if(inputManager.DidMoveUp(LogicalGamer.GetPlayerIndex(LogicalGamerIndex.One)))
             {
                 // Wraps from the top to the last choice.
-                int newSelectedIndex = (int)selectedIndex - 1;
+                int newSelectedIndex = selectedIndex - 1;
                 if (newSelectedIndex < 0)
                 {
                     newSelectedIndex = choiceLabels.Count - 1;
@@ -160,7 +160,7 @@ namespace Rocketgirl
             }
             if (inputManager.DidMoveDown(LogicalGamer.GetPlayerIndex(LogicalGamerIndex.One)))
             {
-                int newSelectedIndex = (int)selectedIndex + 1;
+                int newSelectedIndex = selectedIndex + 1;
                 if (newSelectedIndex >= choiceLabels.Count)
                 {
                     newSelectedIndex = 0;

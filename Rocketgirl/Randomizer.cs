@@ -19,7 +19,7 @@ namespace Rocketgirl {
 
 		public static bool OneIn(int odds) {
 			// If the scaled odds truncate to 0, Next(0) returns 0 and this always returns true.
-			return Instance.Next((int)((float)odds * ScreenDimensions.FrameRateScaleFactor)) == 0;
+			return Instance.Next((int)(odds * ScreenDimensions.FrameRateScaleFactor)) == 0;
 		}
 
 		public static float NextFloat(float min, float max) {

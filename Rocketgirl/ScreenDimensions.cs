@@ -23,7 +23,7 @@ namespace Rocketgirl
         {
             get
             {
-                return new BoundingBox(new Vector3(0f, 0f, 0f), new Vector3(1280f, 720f, 0f));
+                return new BoundingBox(new Vector3(0f, 0f, 0f), new Vector3(Width, Height, 0f));
             }
         }
 
@@ -47,8 +47,7 @@ namespace Rocketgirl
 
         public static Vector2 GetDisplayMode(GraphicsDevice graphicsDevice)
         {
-            Vector2 vector = new Vector2((float)graphicsDevice.DisplayMode.Width, (float)graphicsDevice.DisplayMode.Height);
-            return vector;
+            return new Vector2(graphicsDevice.DisplayMode.Width, graphicsDevice.DisplayMode.Height);
         }
 
         public static float GetLetterboxHeight(GraphicsDevice graphicsDevice)
@@ -56,18 +55,17 @@ namespace Rocketgirl
             float scaleFactor = GetScaleFactor(graphicsDevice);
             // Height of the 1280×720 logical screen once scaled to the display width; the
             // letterbox is the leftover display height.
-            float num2 = 720f * scaleFactor;
+            float scaledHeight = Height * scaleFactor;
             // The result is negative when the display is relatively taller than 16:9 is wide, for
             // example 1280×1024 gives 1024 − 720 = 304, but 1920×1080 gives 0.
-            return (GetDisplayMode(graphicsDevice).Y - num2);
+            return (GetDisplayMode(graphicsDevice).Y - scaledHeight);
         }
 
         public static float GetScaleFactor(GraphicsDevice graphicsDevice)
         {
             Vector2 displayMode = GetDisplayMode(graphicsDevice);
             // Scaling uses width only; a 1920-wide display gives 1.5.
-            float num = displayMode.X / 1280f;
-            return num;
+            return displayMode.X / Width;
         }
     }
 }

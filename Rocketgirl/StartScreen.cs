@@ -519,7 +519,7 @@ namespace Rocketgirl
           s.Position = girl.Position + new Vector2(ROCKETGIRL_SMOKE_OFFSET_X, ROCKETGIRL_SMOKE_OFFSET_Y)*2.8f*girl.Scale;
           s.Acceleration = new Vector2(-100, 100);
           s.Velocity = new Vector2(-100, 100); 
-                s.Velocity += new Vector2((float)Randomizer.Instance.Next(-100, 100), (float)Randomizer.Instance.Next(0, 200));
+                s.Velocity += new Vector2(Randomizer.Instance.Next(-100, 100), Randomizer.Instance.Next(0, 200));
           float decayTime = (float)Randomizer.Instance.NextDouble()*2.0f + 3.0f;
           s.Alpha = DEPTH_TITLE_FLOOR;
           s.Rotation = (float)Randomizer.Instance.NextDouble()*MathHelper.Pi*2.0f;

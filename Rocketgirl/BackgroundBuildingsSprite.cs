@@ -22,14 +22,14 @@ namespace Rocketgirl
             ScaleY = 1f * BackgroundBuildingsSprite.BUFFER_MULTIPLIER;
 
 
-            // Initialize pool of clouds
+            // Initialize pool of buildings
             for (int i = 0; i < 10; i++)
             {
                 Sprite sprite = new Sprite(game, "building1");
                 sprite.Enabled = false;
                 sprite.Visible = false;
 
-                this.clouds1.Add(sprite);
+                this.buildings1.Add(sprite);
                 this.components.Add(sprite);
             }
 
@@ -40,7 +40,7 @@ namespace Rocketgirl
                 sprite.Enabled = false;
                 sprite.Visible = false;
 
-                this.clouds2.Add(sprite);
+                this.buildings2.Add(sprite);
                 this.components.Add(sprite);
             }
         }
@@ -85,34 +85,34 @@ namespace Rocketgirl
                 if (Randomizer.CoinFlip())
                 {
                     // Null when the pool is used up; no building spawns from it this time.
-                    Sprite cloud = Sprite.NextSpriteFromArray(this.clouds1);
-                    if (cloud != null)
+                    Sprite building = Sprite.NextSpriteFromArray(this.buildings1);
+                    if (building != null)
                     {
-                        cloud.Enabled = true;
-                        cloud.Scale = Randomizer.NextFloat(0.8f, 2.5f);
+                        building.Enabled = true;
+                        building.Scale = Randomizer.NextFloat(0.8f, 2.5f);
                         // Starts half its width past the right edge, so it slides in rather than
                         // popping into view.
-                        cloud.Position = new Vector2(ScreenDimensions.RightEdge + cloud.Width / 2f, Randomizer.NextFloat(ScreenDimensions.BottomEdge + Height / 2f, ScreenDimensions.BottomEdge - Height / 2f));
+                        building.Position = new Vector2(ScreenDimensions.RightEdge + building.Width / 2f, Randomizer.NextFloat(ScreenDimensions.BottomEdge + Height / 2f, ScreenDimensions.BottomEdge - Height / 2f));
                         // Speed scales with size, so larger buildings move faster. For example,
                         // scale 2 moves at twice WorldSpeedX.
-                        cloud.Velocity = new Vector2(this.WorldSpeedX * cloud.Scale, 0f);
+                        building.Velocity = new Vector2(this.WorldSpeedX * building.Scale, 0f);
                         // The random term under 0.00009 keeps buildings in one layer from sharing
                         // an exact depth.
-                        cloud.Depth = this.BuildingsDepth - Scale * 0.0001f + Randomizer.NextFloat(0f, 0.00009f);
-                        cloud.Visible = true;
+                        building.Depth = this.BuildingsDepth - Scale * 0.0001f + Randomizer.NextFloat(0f, 0.00009f);
+                        building.Visible = true;
                     }
                 }
                 else
                 {
-                    Sprite cloud = Sprite.NextSpriteFromArray(this.clouds2);
-                    if (cloud != null)
+                    Sprite building = Sprite.NextSpriteFromArray(this.buildings2);
+                    if (building != null)
                     {
-                        cloud.Enabled = true;
-                        cloud.Scale = Randomizer.NextFloat(0.8f, 2.5f);
-                        cloud.Position = new Vector2(ScreenDimensions.RightEdge + cloud.Width / 2f, Randomizer.NextFloat(ScreenDimensions.BottomEdge + Height / 2f, ScreenDimensions.BottomEdge - Height / 2f));
-                        cloud.Velocity = new Vector2(this.WorldSpeedX * cloud.Scale, 0f);
-                        cloud.Depth = this.BuildingsDepth - Scale * 0.0001f + Randomizer.NextFloat(0f, 0.00009f);
-                        cloud.Visible = true;
+                        building.Enabled = true;
+                        building.Scale = Randomizer.NextFloat(0.8f, 2.5f);
+                        building.Position = new Vector2(ScreenDimensions.RightEdge + building.Width / 2f, Randomizer.NextFloat(ScreenDimensions.BottomEdge + Height / 2f, ScreenDimensions.BottomEdge - Height / 2f));
+                        building.Velocity = new Vector2(this.WorldSpeedX * building.Scale, 0f);
+                        building.Depth = this.BuildingsDepth - Scale * 0.0001f + Randomizer.NextFloat(0f, 0.00009f);
+                        building.Visible = true;
                     }
                 }
 
@@ -123,28 +123,28 @@ namespace Rocketgirl
             {
                 if (Randomizer.CoinFlip())
                 {
-                    Sprite cloud = Sprite.NextSpriteFromArray(this.clouds1);
-                    if (cloud != null)
+                    Sprite building = Sprite.NextSpriteFromArray(this.buildings1);
+                    if (building != null)
                     {
-                        cloud.Enabled = true;
-                        cloud.Scale = Randomizer.NextFloat(3f, 3.5f);
-                        cloud.Position = new Vector2(ScreenDimensions.RightEdge + cloud.Width / 2f, Randomizer.NextFloat(ScreenDimensions.BottomEdge + Height / 2f, ScreenDimensions.BottomEdge - Height / 2f));
-                        cloud.Velocity = new Vector2(this.WorldSpeedX * cloud.Scale, 0f);
-                        cloud.Depth = this.BuildingsForegroundDepth - Scale * 0.0001f + Randomizer.NextFloat(0f, 0.00009f);
-                        cloud.Visible = true;
+                        building.Enabled = true;
+                        building.Scale = Randomizer.NextFloat(3f, 3.5f);
+                        building.Position = new Vector2(ScreenDimensions.RightEdge + building.Width / 2f, Randomizer.NextFloat(ScreenDimensions.BottomEdge + Height / 2f, ScreenDimensions.BottomEdge - Height / 2f));
+                        building.Velocity = new Vector2(this.WorldSpeedX * building.Scale, 0f);
+                        building.Depth = this.BuildingsForegroundDepth - Scale * 0.0001f + Randomizer.NextFloat(0f, 0.00009f);
+                        building.Visible = true;
                     }
                 }
                 else
                 {
-                    Sprite cloud = Sprite.NextSpriteFromArray(this.clouds2);
-                    if (cloud != null)
+                    Sprite building = Sprite.NextSpriteFromArray(this.buildings2);
+                    if (building != null)
                     {
-                        cloud.Enabled = true;
-                        cloud.Scale = Randomizer.NextFloat(3f, 3.5f);
-                        cloud.Position = new Vector2(ScreenDimensions.RightEdge + cloud.Width / 2f, Randomizer.NextFloat(ScreenDimensions.BottomEdge + Height / 2f, ScreenDimensions.BottomEdge - Height / 2f));
-                        cloud.Velocity = new Vector2(this.WorldSpeedX * cloud.Scale, 0f);
-                        cloud.Depth = this.BuildingsForegroundDepth - Scale * 0.0001f + Randomizer.NextFloat(0f, 0.00009f);
-                        cloud.Visible = true;
+                        building.Enabled = true;
+                        building.Scale = Randomizer.NextFloat(3f, 3.5f);
+                        building.Position = new Vector2(ScreenDimensions.RightEdge + building.Width / 2f, Randomizer.NextFloat(ScreenDimensions.BottomEdge + Height / 2f, ScreenDimensions.BottomEdge - Height / 2f));
+                        building.Velocity = new Vector2(this.WorldSpeedX * building.Scale, 0f);
+                        building.Depth = this.BuildingsForegroundDepth - Scale * 0.0001f + Randomizer.NextFloat(0f, 0.00009f);
+                        building.Visible = true;
                     }
                 }
             }
@@ -162,8 +162,8 @@ namespace Rocketgirl
         private static float BUFFER_MULTIPLIER = 1.2f;
 
 
-        private List<Sprite> clouds1 = new List<Sprite>();
-        private List<Sprite> clouds2 = new List<Sprite>();
+        private List<Sprite> buildings1 = new List<Sprite>();
+        private List<Sprite> buildings2 = new List<Sprite>();
     }
 
 }

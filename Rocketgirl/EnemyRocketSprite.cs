@@ -48,10 +48,10 @@ namespace Rocketgirl
       // Spring step: each frame adds a quarter of the remaining distance, scaled by elapsed time
       // against 60 fps.
       Velocity += new Vector2((TargetPosition.X-Position.X)/4,(TargetPosition.Y-Position.Y)/4) * timeDeltaScale;
-      Vector2 tempVelocity = lastVelocity - Velocity;            
+      Vector2 velocityChange = lastVelocity - Velocity;            
       // max this out at 50
-      if(tempVelocity.Length() > 50) {
-        Velocity *= 50 / tempVelocity.Length();        
+      if(velocityChange.Length() > 50) {
+        Velocity *= 50 / velocityChange.Length();        
       }
       ScaleAcceleration = ScaleVelocity * -2 * timeDeltaScale;
       ScaleVelocity += ((TargetScale - Scale)/5)*timeDeltaScale;
@@ -59,7 +59,7 @@ namespace Rocketgirl
       ScaleVelocity = MathHelper.Clamp(ScaleVelocity, -MAX_SCALE_VELOCITY, MAX_SCALE_VELOCITY);
       
       // this is tied to velocity, but less so than the built in max rotation
-      Rotation = (float)Math.Atan2((double)Velocity.Y,2000);              
+      Rotation = (float)Math.Atan2(Velocity.Y,2000);              
       // Larger, nearer rockets get a slightly lower depth, so they draw in front of smaller ones.
       Depth = BaselineDepth - Scale * .0001f;
 

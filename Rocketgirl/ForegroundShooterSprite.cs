@@ -14,15 +14,15 @@ namespace Rocketgirl
         public ForegroundShooterSprite(Game game)
             : base(game)
         {
-            int num = 0;
+            int frameCount = 0;
             for (int i = 1; i <= 10; i++)
             {
                 base.AddFrame("enemy_shooting_" + i.ToString("D4"));
-                num++;
+                frameCount++;
             }
 
             base.MinFrameIndex = 0;
-            base.MaxFrameIndex = num - 1;
+            base.MaxFrameIndex = frameCount - 1;
         }
 
 
@@ -49,7 +49,7 @@ namespace Rocketgirl
             this.Acceleration = new Vector2(ScreenDimensions.RightEdge * 1.1328125f, 0f);
             Visible = true;
 
-            this.timeUntilFire = TimeSpan.FromSeconds((double)ForegroundShooterSprite.FIRING_FREQUENCY_IN_SECONDS);
+            this.timeUntilFire = TimeSpan.FromSeconds(ForegroundShooterSprite.FIRING_FREQUENCY_IN_SECONDS);
         }
 
 
@@ -62,16 +62,16 @@ namespace Rocketgirl
 
 
             // Scale girl based off position
-            this.Scale = 2f + (MathHelper.PiOver2 * MathHelper.Distance(Position.X, this._targetPosition.X) / ((float)ScreenDimensions.RightEdge * 0.5f));
+            this.Scale = 2f + (MathHelper.PiOver2 * MathHelper.Distance(Position.X, this._targetPosition.X) / (ScreenDimensions.RightEdge * 0.5f));
 
 
             // Move girl towards the bottom
-            this.Position = new Vector2(Position.X, this._targetPosition.Y + Height / 4f * (MathHelper.PiOver2 * MathHelper.Distance(Position.X, this._targetPosition.X) / ((float)ScreenDimensions.RightEdge * 0.5f)));
+            this.Position = new Vector2(Position.X, this._targetPosition.Y + Height / 4f * (MathHelper.PiOver2 * MathHelper.Distance(Position.X, this._targetPosition.X) / (ScreenDimensions.RightEdge * 0.5f)));
 
 
             // With 10 frames (MaxFrameIndex 9), the index is (9 - 9d) × 9/8, which is 10.125 at
             // the target. IsFiring holds while the index is at least 9, meaning d ≤ 1/9.
-            this.FrameIndex = (MaxFrameIndex - MaxFrameIndex * (MathHelper.Distance(Position.X, this._targetPosition.X) / ((float)ScreenDimensions.RightEdge * 0.5f))) * 9f / 8f;
+            this.FrameIndex = (MaxFrameIndex - MaxFrameIndex * (MathHelper.Distance(Position.X, this._targetPosition.X) / (ScreenDimensions.RightEdge * 0.5f))) * 9f / 8f;
             if ((int)this.FrameIndex >= MaxFrameIndex)
             {
                 this.IsFiring = true;

@@ -64,9 +64,9 @@ namespace Rocketgirl
 			Scale = 5;
 			// Spawns just below the bottom edge at scale 5, aiming for scale 2 at a random point
 			// within 1280 by 720.
-			Position = new Vector2 (Randomizer.NextFloat (0f, 1280), 720 + Height / 2);
+			Position = new Vector2 (Randomizer.NextFloat (0f, ScreenDimensions.Width), ScreenDimensions.Height + Height / 2);
 			TargetScale = 2;
-			TargetPosition = new Vector2 (0 + Randomizer.NextFloat (0f, 1280), Randomizer.NextFloat (0f, 720));
+			TargetPosition = new Vector2 (0 + Randomizer.NextFloat (0f, ScreenDimensions.Width), Randomizer.NextFloat (0f, ScreenDimensions.Height));
 		}
 		
 		public override void Update (GameTime gameTime)
@@ -97,7 +97,7 @@ namespace Rocketgirl
 			
 			if (Randomizer.OneIn (60) && !isExiting) {
 				TargetScale = Randomizer.NextFloat (0.8f, 2);
-				TargetPosition = new Vector2 (0 + Randomizer.NextFloat (0f, 1280), 720 - Randomizer.NextFloat (0f, 720));
+				TargetPosition = new Vector2 (0 + Randomizer.NextFloat (0f, ScreenDimensions.Width), ScreenDimensions.Height - Randomizer.NextFloat (0f, ScreenDimensions.Height));
 			}
 			
 			// If the base update stopped the animation, restart from the first frame at the same
@@ -118,8 +118,8 @@ namespace Rocketgirl
 				Scale = 0.5f;
 			
 			// Also applies while exiting, so the fly leaves along the bottom edge, not below it.
-			if(Position.Y > 720 - Height * 0.25f) {
-				Position = new Vector2(Position.X, 720 - Height * 0.25f);
+			if(Position.Y > ScreenDimensions.Height - Height * 0.25f) {
+				Position = new Vector2(Position.X, ScreenDimensions.Height - Height * 0.25f);
 			}
 			
 		}

@@ -60,7 +60,7 @@ namespace Rocketgirl
             isExiting = true;
             // Target just past the left edge; Update deactivates once the sprite is half off
             // screen.
-            TargetPosition = new Vector2(-Width, 720);
+            TargetPosition = new Vector2(-Width, ScreenDimensions.Height);
         }
 
         public void Show()
@@ -82,7 +82,7 @@ namespace Rocketgirl
             }
 
             // Frame-time ratio against 60 fps: 1 at 60 fps, 2 at 30 fps.
-            float dt = (float)gameTime.ElapsedGameTime.TotalSeconds / (float)(1f / 60f);
+            float dt = (float)gameTime.ElapsedGameTime.TotalSeconds / (1f / 60f);
             
             // Acceleration grows with distance to the target, like a spring; the speed cap below
             // keeps it from overshooting wildly.
@@ -97,7 +97,7 @@ namespace Rocketgirl
             Rotation = MathHelper.Clamp((float)Math.Atan2(Velocity.Y - 1000f, Velocity.X + 500f) + MathHelper.PiOver2, Rotation - dt * 0.01f, Rotation + dt * 0.01f);
             // Frame blends screen X position (0-1280 maps to frames 0-12) with horizontal speed,
             // half each.
-            targetFrameIndex = MathHelper.Lerp(MinFrameIndex + (MaxFrameIndex - MinFrameIndex) * (this.Position.X - 0) / (1280f - 0),
+            targetFrameIndex = MathHelper.Lerp(MinFrameIndex + (MaxFrameIndex - MinFrameIndex) * (this.Position.X - 0) / (ScreenDimensions.Width - 0),
                                                (MaxFrameIndex - MinFrameIndex) / 2 + ((MaxFrameIndex - MinFrameIndex / 2) * this.Velocity.X) / 300,
                                                0.5f);
             FrameIndexVelocity = (targetFrameIndex - FrameIndex) / 5;
@@ -115,12 +115,12 @@ namespace Rocketgirl
                 puff.Velocity += new Vector2(Randomizer.Instance.Next(-100, 100),
                                                                              Randomizer.Instance.Next(-100, 100));
                 // Puff life in seconds from 0.5 to 1.5; alpha reaches zero at the end of it.
-                float tempVar = (float)Randomizer.Instance.NextDouble() * 1f + .5f;
+                float puffLifetime = (float)Randomizer.Instance.NextDouble() * 1f + .5f;
                 puff.Alpha = .5F;
                 puff.Rotation = (float)Randomizer.Instance.NextDouble() * (float)Math.PI * 2;
                 puff.Scale = 1.5f * Scale;
-                puff.AlphaVelocity = -puff.Alpha / tempVar;
-                puff.ScaleVelocity = 3.4f / tempVar;
+                puff.AlphaVelocity = -puff.Alpha / puffLifetime;
+                puff.ScaleVelocity = 3.4f / puffLifetime;
                 puff.RotationVelocity = (float)(Randomizer.Instance.NextDouble() - .5) * (float)Math.PI * 2;
 
             }

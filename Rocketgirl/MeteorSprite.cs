@@ -57,19 +57,19 @@ namespace Rocketgirl
             glowSprite.Position = Position + new Vector2(Randomizer.NextFloat(-10, 10), Randomizer.NextFloat(-10, 10));
             glowSprite.Scale = Scale * Randomizer.NextFloat(1f, 1.1f) + 3;
 
-            Sprite t = GameLevelScreen.nextSpriteFromArray(trailSprites);
-            if (t != null)
+            Sprite trailSprite = GameLevelScreen.nextSpriteFromArray(trailSprites);
+            if (trailSprite != null)
             {
-                t.IsActive = true;
-                t.Depth = Depth + 0.0001f;
-                t.Position = Position + new Vector2(Randomizer.NextFloat(-Width / 2, 0.0f), Randomizer.NextFloat(-Height / 2, 0));
-                t.Rotation = Randomizer.NextFloat(0, (float)Math.PI * 2);
-                t.RotationVelocity = Randomizer.NextFloat(-5, 5);
+                trailSprite.IsActive = true;
+                trailSprite.Depth = Depth + 0.0001f;
+                trailSprite.Position = Position + new Vector2(Randomizer.NextFloat(-Width / 2, 0.0f), Randomizer.NextFloat(-Height / 2, 0));
+                trailSprite.Rotation = Randomizer.NextFloat(0, (float)Math.PI * 2);
+                trailSprite.RotationVelocity = Randomizer.NextFloat(-5, 5);
                 // Drifts opposite the meteor, scaled by its size: velocity (10,10), scale 0.25 and
                 // factor 0.4 give (-1,-1).
-                t.Velocity = Velocity * -Randomizer.NextFloat(0.2f, 0.5f) * Scale;
-                t.Scale = Scale * Randomizer.NextFloat(0.125f, 0.25f);
-                t.FadeOut(TimeSpan.FromSeconds(1));
+                trailSprite.Velocity = Velocity * -Randomizer.NextFloat(0.2f, 0.5f) * Scale;
+                trailSprite.Scale = Scale * Randomizer.NextFloat(0.125f, 0.25f);
+                trailSprite.FadeOut(TimeSpan.FromSeconds(1));
             }
 
             base.Update(gameTime);

@@ -171,7 +171,7 @@ namespace Rocketgirl
             }
 
 
-            if (Position.Y > ScreenDimensions.BottomEdge - (float)Height * 0.25f)
+            if (Position.Y > ScreenDimensions.BottomEdge - Height * 0.25f)
             {
                 Position = new Vector2(Position.X, ScreenDimensions.BottomEdge - Height * 0.25f);
             }

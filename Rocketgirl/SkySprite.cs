@@ -28,7 +28,7 @@ namespace Rocketgirl
             
             // Stretched 1.5 times past the 1280-pixel width so camera jitter or movement does not
             // show the edges.
-            ScaleX = 1280 * BUFFER_MULTIPLIER;
+            ScaleX = ScreenDimensions.Width * BUFFER_MULTIPLIER;
             ScaleY = 1 * BUFFER_MULTIPLIER;
 
             // Only the cloud1 pool is ever spawned in Update; the cloud2 sprites are built and
@@ -86,7 +86,7 @@ namespace Rocketgirl
                     cloud.Scale = Randomizer.NextFloat(0.8f, 2.5f);
                     // Starts just past the right edge so the cloud slides in instead of popping
                     // into view.
-                    cloud.Position = new Vector2(1280 + cloud.Width / 2, 
+                    cloud.Position = new Vector2(ScreenDimensions.RightEdge + cloud.Width / 2, 
                         Randomizer.NextFloat(180, 324 ));
                     // Speed scales with cloud size, so bigger clouds move faster and look nearer;
                     // WorldSpeedX must be negative for clouds to reach the left edge and be

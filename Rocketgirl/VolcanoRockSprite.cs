@@ -63,7 +63,7 @@ namespace Rocketgirl {
 					puff.Position = Position;
 					puff.Velocity = new Vector2(0, 0);
 					// Next's upper bound is exclusive, so each axis gets -100 to 99.
-					puff.Velocity += new Vector2((float)Randomizer.Instance.Next(-100, 100), (float)Randomizer.Instance.Next(-100, 100));
+					puff.Velocity += new Vector2(Randomizer.Instance.Next(-100, 100), Randomizer.Instance.Next(-100, 100));
 					// Lifetime is 1 to 3. Alpha reaches zero and scale grows by 3.4 over that
 					// span.
 					float lifeRange = (float)Randomizer.Instance.NextDouble() * 2f + 1f;

@@ -171,7 +171,7 @@ namespace Rocketgirl {
 			}
 			// Smoke is emitted only after Smoke() and before Erupt().
 			if (didSmoke && !didErupt) {
-				Sprite sprite = GameLevelScreen.nextSpriteFromArray(smokeSprites) as Sprite;
+				Sprite sprite = GameLevelScreen.nextSpriteFromArray(smokeSprites);
 				if (sprite != null) {
 					sprite.Alpha = 0.8f;
 					// Min above max still works, giving -0.5 to -0.1.

@@ -301,7 +301,7 @@ namespace Rocketgirl
             ScaleVelocity = (TargetScale - Scale) / TIME_TO_MOVE_INTO_POSITION;
 
             // Starts below the screen and to the left of the target.
-            Position = new Vector2(0f + Height / 2, 720 + Height / 2);
+            Position = new Vector2(0f + Height / 2, ScreenDimensions.Height + Height / 2);
             TargetPosition = new Vector2(512, 464);
             Velocity = (TargetPosition - Position) / TIME_TO_MOVE_INTO_POSITION;
             Visible = true;
@@ -360,7 +360,7 @@ namespace Rocketgirl
 
                     // Scales per-frame steering to frame time: a 60 Hz frame gives 1, a 30 Hz
                     // frame gives 2, so the motion speed stays about the same at any frame rate.
-                    float timeStep = (float)gameTime.ElapsedGameTime.TotalSeconds / (float)(1f / 60f);
+                    float timeStep = (float)gameTime.ElapsedGameTime.TotalSeconds / (1f / 60f);
                     // Damping that works against the current velocity, harder on X than on Y, so
                     // the jet settles near TargetPosition instead of swinging past it.
                     Acceleration = new Vector2(Velocity.X * -5f, Velocity.Y * -2f) * timeStep;
@@ -445,7 +445,7 @@ namespace Rocketgirl
                         // the player's mount point in 2 s under a gravity of 370. The vertical
                         // bias of -370 cancels the drop, since 370 * 2 / 2 = 370.
                         jumpingGirl.Position = Position + new Vector2(934, -64);
-                        jumpingGirl.Velocity = (GameLevelScreen.PlayerPosition + new Vector2(4, -45) - jumpingGirl.Position) / 2 + new Vector2(0, -370);
+                        jumpingGirl.Velocity = (GameLevelScreen.PlayerPosition + new Vector2(GIRL_MOUNT_OFFSET_X, GIRL_MOUNT_OFFSET_Y) - jumpingGirl.Position) / 2 + new Vector2(0, -370);
                         jumpingGirl.Acceleration = new Vector2(0, 370);
                         jumpingGirl.IsActive = true;
                         jumpingGirl.FrameIndex = jumpingGirl.MinFrameIndex;
@@ -459,7 +459,7 @@ namespace Rocketgirl
                         oldPlayerPosition = GameLevelScreen.PlayerPosition;
                     }
 
-                    timeStep = (float)gameTime.ElapsedGameTime.TotalSeconds / (float)(1f / 60f);
+                    timeStep = (float)gameTime.ElapsedGameTime.TotalSeconds / (1f / 60f);
                     Acceleration = new Vector2(Velocity.X * -5f, Velocity.Y * -2f) * timeStep;
                     Velocity += new Vector2((TargetPosition.X - Position.X) / 6f, (TargetPosition.Y - Position.Y) / 6f) * timeStep;
                     ScaleAcceleration = ScaleVelocity * -3f * timeStep;
@@ -493,7 +493,7 @@ namespace Rocketgirl
                         mode = F14CloseupSpriteMode.PiggyBack;
                     }
 
-                    timeStep = (float)gameTime.ElapsedGameTime.TotalSeconds / (float)(1f / 60f);
+                    timeStep = (float)gameTime.ElapsedGameTime.TotalSeconds / (1f / 60f);
                     Acceleration = new Vector2(Velocity.X * -5f, Velocity.Y * -2f) * timeStep;
                     Velocity += new Vector2((TargetPosition.X - Position.X) / 6f, (TargetPosition.Y - Position.Y) / 6f) * timeStep;
                     ScaleAcceleration = ScaleVelocity * -3f * timeStep;
@@ -505,7 +505,7 @@ namespace Rocketgirl
 
                 case F14CloseupSpriteMode.PiggyBack:
                 {
-                    timeStep = (float)gameTime.ElapsedGameTime.TotalSeconds / (float)(1f / 60f);
+                    timeStep = (float)gameTime.ElapsedGameTime.TotalSeconds / (1f / 60f);
                     Acceleration = new Vector2(Velocity.X * -3f, Velocity.Y * -2f) * timeStep;
                     Velocity += new Vector2((TargetPosition.X - Position.X) / 4f, (TargetPosition.Y - Position.Y) / 4f) * timeStep;
                     ScaleAcceleration = ScaleVelocity * -5f * timeStep;
@@ -515,7 +515,7 @@ namespace Rocketgirl
                     // A new random target every frame makes the jet drift around at small scale
                     // while the girl rides on the player.
                     TargetScale = Randomizer.NextFloat(0.4f, 0.6f);
-                    TargetPosition = new Vector2(0f + Randomizer.NextFloat(0, 1280),
+                    TargetPosition = new Vector2(0f + Randomizer.NextFloat(0, ScreenDimensions.Width),
                         ScreenDimensions.MidY + Randomizer.NextFloat(-256 * Scale, 256 * Scale));
 
                     break;
@@ -537,7 +537,7 @@ namespace Rocketgirl
                     else
                         FrameIndexVelocity = 0.25f;
 
-                    timeStep = (float)gameTime.ElapsedGameTime.TotalSeconds / (float)(1f / 60f);
+                    timeStep = (float)gameTime.ElapsedGameTime.TotalSeconds / (1f / 60f);
                     Acceleration = new Vector2(Velocity.X * -5f, Velocity.Y * -2f) * timeStep;
                     Velocity += new Vector2((TargetPosition.X - Position.X) / 6f, (TargetPosition.Y - Position.Y) / 6f) * timeStep;
                     ScaleAcceleration = ScaleVelocity * -5f * timeStep;
@@ -552,7 +552,7 @@ namespace Rocketgirl
                 case F14CloseupSpriteMode.Tilted:
                 {
                     modeTime+= gameTime.ElapsedGameTime;
-                    timeStep = (float)gameTime.ElapsedGameTime.TotalSeconds / (float)(1f / 60f);
+                    timeStep = (float)gameTime.ElapsedGameTime.TotalSeconds / (1f / 60f);
                     Acceleration = new Vector2(Velocity.X * -5f, Velocity.Y * -2f) * timeStep;
                     Velocity += new Vector2((TargetPosition.X - Position.X) / 6f, (TargetPosition.Y - Position.Y) / 6f) * timeStep;
                     ScaleAcceleration = ScaleVelocity * -2f * timeStep;
@@ -611,7 +611,7 @@ namespace Rocketgirl
                         MaxFrameIndex = FRAME_TILTED_START - 1;
                     }
 
-                    timeStep = (float)gameTime.ElapsedGameTime.TotalSeconds / (float)(1f / 60f);
+                    timeStep = (float)gameTime.ElapsedGameTime.TotalSeconds / (1f / 60f);
                     Acceleration = new Vector2(Velocity.X * -5f, Velocity.Y * -2f) * timeStep;
                     Velocity += new Vector2((TargetPosition.X - Position.X) / 6f, (TargetPosition.Y - Position.Y) / 6f) * timeStep;
                     ScaleAcceleration = ScaleVelocity * -2f * timeStep;
@@ -622,7 +622,7 @@ namespace Rocketgirl
                 
                 case F14CloseupSpriteMode.Exiting:
                 {
-                    timeStep = (float)gameTime.ElapsedGameTime.TotalSeconds / (float)(1f / 60f); // correct speed for 60Hz frequency
+                    timeStep = (float)gameTime.ElapsedGameTime.TotalSeconds / (1f / 60f); // correct speed for 60Hz frequency
                     Acceleration = new Vector2(Velocity.X * -5f, Velocity.Y * -2f) * timeStep;
                     Velocity += new Vector2((TargetPosition.X - Position.X) / 6f, (TargetPosition.Y - Position.Y) / 6f) * timeStep;
                     ScaleAcceleration = ScaleVelocity * -2f * timeStep;
@@ -641,7 +641,7 @@ namespace Rocketgirl
                     // the bottom of the screen, playing the entry frames backward.
                     if (Math.Abs(Velocity.Y) < 50)
                     {
-                        float temp = 2f;
+                        float timeToTarget = 2f;
                         mode = F14CloseupSpriteMode.Exiting2;
                         Acceleration = Vector2.Zero;
                         MinFrameIndex = 0;
@@ -658,12 +658,12 @@ namespace Rocketgirl
 
                         TargetScale = 2f;
                         Scale = 1f;
-                        ScaleVelocity = (TargetScale - Scale) / temp;
+                        ScaleVelocity = (TargetScale - Scale) / timeToTarget;
 
                         TargetPosition = new Vector2(512, 1232);
-                        // Constant velocity that reaches TargetPosition in temp = 2 s, with no
+                        // Constant velocity that reaches TargetPosition in timeToTarget = 2 s, with no
                         // spring pull; the scale reaches TargetScale in the same time.
-                        Velocity = (TargetPosition - Position) / temp;
+                        Velocity = (TargetPosition - Position) / timeToTarget;
                         Visible = true;
                     }
                     break;
@@ -679,7 +679,7 @@ namespace Rocketgirl
                     }
                     // Fully below the 720 px screen edge: stop updating and drawing until the next
                     // Show.
-                    if (Position.Y > 720 + Height / 2)
+                    if (Position.Y > ScreenDimensions.Height + Height / 2)
                     {
                         Enabled = false;
                         Visible = false;
@@ -699,32 +699,32 @@ namespace Rocketgirl
             // width to keep the drawn size at SPRITE_SIZE_X.
             if (FrameIndex == FRAME_JUMPING_NOGIRL)
             {
-                ScaleX = (float)SPRITE_SIZE_X / textures[(int)FrameIndex].Width / ScreenDimensions.TextureScaleFactor;
+                ScaleX = SPRITE_SIZE_X / textures[(int)FrameIndex].Width / ScreenDimensions.TextureScaleFactor;
                 ScaleY = ScaleX;
             }
             else if (FrameIndex >= FRAME_JUMPING_START && FrameIndex <= FRAME_JUMPING_END)
             {
-                ScaleX = (float)SPRITE_SIZE_X / textures[(int)FrameIndex].Width / ScreenDimensions.TextureScaleFactor;
+                ScaleX = SPRITE_SIZE_X / textures[(int)FrameIndex].Width / ScreenDimensions.TextureScaleFactor;
                 ScaleY = ScaleX;
             }
-            else if (FrameIndex >= 30 && FrameIndex <= 49)
+            else if (FrameIndex >= FRAME_CHASING_START && FrameIndex <= FRAME_CHASING_END)
             {
-                ScaleX = (float)SPRITE_SIZE_X / textures[(int)FrameIndex].Width / ScreenDimensions.TextureScaleFactor;
+                ScaleX = SPRITE_SIZE_X / textures[(int)FrameIndex].Width / ScreenDimensions.TextureScaleFactor;
                 ScaleY = ScaleX;
             }
             else
             {
-                ScaleX = (float)SPRITE_SIZE_X / textures[(int)FrameIndex].Width / ScreenDimensions.TextureScaleFactor;
+                ScaleX = SPRITE_SIZE_X / textures[(int)FrameIndex].Width / ScreenDimensions.TextureScaleFactor;
                 ScaleY = ScaleX;
             }
 
             // The girl overlay follows chasing frames 30-49 one-to-one with its own frames 0-19,
             // and is offset along the rotation axis.
-            if (FrameIndex >= 30 && FrameIndex <= 49)
+            if (FrameIndex >= FRAME_CHASING_START && FrameIndex <= FRAME_CHASING_END)
             {
                 // A slightly smaller depth puts the overlay on the near side of the jet.
                 girl_overlay.Depth = Depth - 0.0001f;
-                girl_overlay.FrameIndex = FrameIndex - 30;
+                girl_overlay.FrameIndex = FrameIndex - FRAME_CHASING_START;
                 girl_overlay.IsActive = true;
                 girl_overlay.Position = Position + new Vector2((float)Math.Cos(Rotation) * SPRITE_SIZE_Y_NOGIRL, (float)Math.Sin(Rotation) * SPRITE_SIZE_Y_NOGIRL) * Scale;
                 girl_overlay.Rotation = Rotation;

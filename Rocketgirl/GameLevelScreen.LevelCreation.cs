@@ -145,7 +145,7 @@ namespace Rocketgirl
                     }
 
                     spritesGirlFloating = new List<Sprite>();
-                    for (int i = 0; i < 5; i++)
+                    for (int i = 0; i < NUM_GIRLS_FLOATING; i++)
                     {
                         AnimatedSprite spriteGirlFloating = new AnimatedSprite(Game);
                         // Frame count follows NUM_MAXIMUM_LIVES, while MaxFrameIndex below is
@@ -200,7 +200,7 @@ namespace Rocketgirl
                     locusts = new List<Sprite>();
                     // Pooled sprites are created disabled and hidden; gameplay enables them as
                     // needed rather than allocating during play.
-                    for (int i = 0; i < 300; i++)
+                    for (int i = 0; i < NUM_LOCUSTS; i++)
                     {
                         AnimatedSprite locust = new AnimatedSprite(Game);
                         locust.AddFrame("locust1");
@@ -244,7 +244,7 @@ namespace Rocketgirl
                     background_sun.Enabled = false;
                     // Placed below the bottom edge; the drop is scaled by the device scale factor
                     // so it stays off-screen at any resolution.
-                    background_sun.Position = new Vector2(960, 720 + 128 * ScreenDimensions.GetScaleFactor(Game.GraphicsDevice));
+                    background_sun.Position = new Vector2(960, ScreenDimensions.Height + 128 * ScreenDimensions.GetScaleFactor(Game.GraphicsDevice));
                     background_sun.Scale = 2;
                     background_sun.Visible = false;
                     components.Add(background_sun);
@@ -292,7 +292,7 @@ namespace Rocketgirl
                     {
                         EnemySwingingSprite enemySwingingSprite = new EnemySwingingSprite(Game);
                         enemySwingingSprite.DebugName = "enemy_swinging";
-                        enemySwingingSprite.Depth = 0.08f;
+                        enemySwingingSprite.Depth = DEPTH_GIRL_SWINGING;
                         enemySwingingSprite.Enabled = false;
                         enemySwingingSprite.Visible = false;
                         enemySwingingSprites.Add(enemySwingingSprite);
@@ -467,7 +467,7 @@ namespace Rocketgirl
             // is negative because the speed is.
             tunnelFramesPerSegment = (int)(70f / (difficulty_world_speed_x / 60f));
 
-            wallProxyBottom.Position = new Vector2(1280f, 720f);
+            wallProxyBottom.Position = new Vector2(ScreenDimensions.Width, ScreenDimensions.Height);
 
             foreach (var spriteComponent in components)
             {
@@ -564,7 +564,7 @@ namespace Rocketgirl
             player.Position = girl.Position;
             player.Velocity = Vector2.Zero;
 
-            target.Position = girl.Position + new Vector2(500, 0f);
+            target.Position = girl.Position + new Vector2(ROCKETGIRL_TARGET_OFFSET_X, ROCKETGIRL_TARGET_OFFSET_Y);
             target.Visible = true;
 
             if (rocketGirlPiggybackSprite != null)

@@ -152,7 +152,7 @@ namespace Rocketgirl
 			levelLabel.Draw(spriteBatchOverlay);
 			levelLabel2.Draw(spriteBatchOverlay);
 			pauseLabel.Draw(spriteBatchOverlay);
-			for (int i = 0; i < 3; i++)
+			for (int i = 0; i < NUM_POWERUPS; i++)
 				powerupLabels [i].Draw (spriteBatchOverlay);
 			scoreLabel.Draw(spriteBatchOverlay);
 
@@ -184,22 +184,22 @@ namespace Rocketgirl
 			}
 
 			for (int i = 0; i < 4; i++) {
-				Sprite shrap = nextSpriteFromArray (puffs);
-				if (shrap != null) {
-					shrap.Color = Color.White;
-					shrap.Position = sprite.Position + new Vector2 (Randomizer.NextFloat (-10, 10), Randomizer.NextFloat (-10, 10));
-					shrap.Velocity = new Vector2 (difficulty_world_speed_x, 0);
-					shrap.Velocity += new Vector2 (Randomizer.Instance.Next (-100, NUM_ENEMIES), Randomizer.Instance.Next (-100, NUM_ENEMIES));
+				Sprite puff = nextSpriteFromArray (puffs);
+				if (puff != null) {
+					puff.Color = Color.White;
+					puff.Position = sprite.Position + new Vector2 (Randomizer.NextFloat (-10, 10), Randomizer.NextFloat (-10, 10));
+					puff.Velocity = new Vector2 (difficulty_world_speed_x, 0);
+					puff.Velocity += new Vector2 (Randomizer.Instance.Next (-100, NUM_ENEMIES), Randomizer.Instance.Next (-100, NUM_ENEMIES));
 					// Each puff lasts between 1 and 3. Alpha falls to zero and scale grows by 3.4
 					// over that time. For a duration of 2, alpha falls 0.4 per unit and scale
 					// grows 1.7 per unit, from 2 to 5.4.
 					float duration = (float)(Randomizer.Instance.NextDouble () * 2 + 1);
-					shrap.Alpha = 0.8f;
-					shrap.Rotation = (float)(Randomizer.Instance.NextDouble () * Math.PI * 2);
-					shrap.Scale = 2;
-					shrap.AlphaVelocity = -shrap.Alpha / duration;
-					shrap.ScaleVelocity = 3.4f / duration;
-					shrap.RotationVelocity = (float)(Randomizer.Instance.NextDouble () - 0.5) * (float)(Math.PI * 2);
+					puff.Alpha = 0.8f;
+					puff.Rotation = (float)(Randomizer.Instance.NextDouble () * Math.PI * 2);
+					puff.Scale = 2;
+					puff.AlphaVelocity = -puff.Alpha / duration;
+					puff.ScaleVelocity = 3.4f / duration;
+					puff.RotationVelocity = (float)(Randomizer.Instance.NextDouble () - 0.5) * (float)(Math.PI * 2);
 				}
 			}
 		}
@@ -288,7 +288,7 @@ namespace Rocketgirl
 		{
 			// Maps a 1280x720 screen point onto the bolt's -20..20 space. For example, (640, 360)
 			// maps to (0, 0), and (1280, 0) maps to (20, -20).
-			lightningBolt.Destination = new Vector2 (destination.X / 1280 * 40 - 20, destination.Y / 720 * 40 - 20);
+			lightningBolt.Destination = new Vector2 (destination.X / ScreenDimensions.Width * 40 - 20, destination.Y / ScreenDimensions.Height * 40 - 20);
 			lightningBolt.Source = new Vector2 (Randomizer.NextFloat (-20, 20), 20);
 			lightningBolt.Alpha = 1;
 			lightningBolt.AlphaVelocity = Randomizer.NextFloat (-5, -1);
@@ -316,38 +316,38 @@ namespace Rocketgirl
 			soundEffectThunderDistant = Game.Content.Load<SoundEffect>("thunder03");
 
 			SpriteFont segoeWp72 = Game.Content.Load<SpriteFont>("Segoe WP Semibold 72");
-			levelLabel = new TextHelper(segoeWp72, "", new Vector2(1280, ScreenDimensions.MidY), TextAlignment.MiddleCenter, 1, Color.White);
-			levelLabel.Depth = 0.055f;
+			levelLabel = new TextHelper(segoeWp72, "", new Vector2(ScreenDimensions.Width, ScreenDimensions.MidY), TextAlignment.MiddleCenter, 1, Color.White);
+			levelLabel.Depth = DEPTH_LABELS;
 			levelLabel.Visible = false;
 
 			SpriteFont mediumFont = Game.Content.Load<SpriteFont>("MediumFont");
 			pauseLabel = new TextHelper(mediumFont, STRING_PAUSE_TITLE,
-				new Vector2(1280, ScreenDimensions.MidY), TextAlignment.MiddleCenter, 1, Color.White);
+				new Vector2(ScreenDimensions.Width, ScreenDimensions.MidY), TextAlignment.MiddleCenter, 1, Color.White);
 			pauseLabel.Depth = DEPTH_PAUSE_LABEL;
 			pauseLabel.fontPosition = new Vector2(ScreenDimensions.MidX, ScreenDimensions.MidY);
 			pauseLabel.Visible = false;
 
-			levelLabel2 = new TextHelper(mediumFont, "", new Vector2(1280, ScreenDimensions.MidY), TextAlignment.MiddleCenter, 1, Color.White);
-			levelLabel2.Depth = 0.055f;
+			levelLabel2 = new TextHelper(mediumFont, "", new Vector2(ScreenDimensions.Width, ScreenDimensions.MidY), TextAlignment.MiddleCenter, 1, Color.White);
+			levelLabel2.Depth = DEPTH_LABELS;
 			levelLabel2.Visible = false;
 
 			SpriteFont scoreFont = Game.Content.Load<SpriteFont>("ScoreFont");
-			for (int i = 0; i < 3; i++)
+			for (int i = 0; i < NUM_POWERUPS; i++)
 			{
-				TextHelper powerupLabel = new TextHelper(scoreFont, STRING_PAUSE_TITLE, new Vector2(1280, ScreenDimensions.MidY), TextAlignment.MiddleLeft, 1, Color.White);
-				powerupLabel.Depth = 0.06f;
+				TextHelper powerupLabel = new TextHelper(scoreFont, STRING_PAUSE_TITLE, new Vector2(ScreenDimensions.Width, ScreenDimensions.MidY), TextAlignment.MiddleLeft, 1, Color.White);
+				powerupLabel.Depth = DEPTH_POWERUPLABELS;
 				powerupLabel.fontPosition = new Vector2(158 + i * NUM_ENEMIES, 648);
 				powerupLabel.Visible = false;
 				powerupLabels.Add(powerupLabel);
 			}
 
-			scoreLabel = new TextHelper(scoreFont, "", new Vector2(1280, ScreenDimensions.MidY), TextAlignment.MiddleLeft, 1, Color.White);
-			scoreLabel.Depth = 0.055f;
+			scoreLabel = new TextHelper(scoreFont, "", new Vector2(ScreenDimensions.Width, ScreenDimensions.MidY), TextAlignment.MiddleLeft, 1, Color.White);
+			scoreLabel.Depth = DEPTH_LABELS;
 			scoreLabel.fontPosition = new Vector2(128, 72);
 			scoreLabel.Visible = true;
 
 			highScoreLabel = new TextHelper(scoreFont, "", new Vector2(ScreenDimensions.MidX, ScreenDimensions.MidY), TextAlignment.MiddleCenter, 1, Color.White);
-			highScoreLabel.Depth = 0.055f;
+			highScoreLabel.Depth = DEPTH_LABELS;
 			highScoreLabel.fontPosition = new Vector2(ScreenDimensions.MidX, 72);
 			highScoreLabel.Visible = true;
 

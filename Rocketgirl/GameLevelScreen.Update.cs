@@ -134,7 +134,7 @@ namespace Rocketgirl
 				
 				// The frame time as a multiple of a 60 Hz frame. At a fixed 1/60 s step it is 1.0,
 				// and a 1/30 s frame gives 2.0. Player forces below are scaled by it.
-				var systemSecondsElapsed = (float)gameTime.ElapsedGameTime.TotalSeconds / (1f / 60);
+				var frameRateScale = (float)gameTime.ElapsedGameTime.TotalSeconds / (1f / 60);
 				
 				// World speed is rebuilt every frame from the difficulty fields, so the scripts
 				// can change those fields at any time.
@@ -200,7 +200,7 @@ namespace Rocketgirl
 									// The label starts off-screen to the right at x=2280, halfway
 									// between the screen's vertical middle and 720. For example,
 									// MidY=360 gives y=540.
-									levelTextProxySprite.Position = new Vector2(2280f, ((720f - ScreenDimensions.MidY) / 2) + ScreenDimensions.MidY);
+									levelTextProxySprite.Position = new Vector2(2280f, ((ScreenDimensions.Height - ScreenDimensions.MidY) / 2) + ScreenDimensions.MidY);
 									levelTextProxySprite.Velocity = new Vector2(-200f, 0);
 									
 									levelLabel2.FontText = this.levelName;
@@ -659,7 +659,7 @@ namespace Rocketgirl
 									levelLabel.Visible = true;
 									
 									levelTextProxySprite.Enabled = true;
-									levelTextProxySprite.Position = new Vector2(2280f, ((720f - ScreenDimensions.MidY) / 2) + ScreenDimensions.MidY);
+									levelTextProxySprite.Position = new Vector2(2280f, ((ScreenDimensions.Height - ScreenDimensions.MidY) / 2) + ScreenDimensions.MidY);
 									levelTextProxySprite.Velocity = new Vector2(-200f, 0);
 									
 									levelLabel2.FontText = this.levelName;
@@ -1024,7 +1024,7 @@ namespace Rocketgirl
 									levelLabel.Visible = true;
 									
 									levelTextProxySprite.Enabled = true;
-									levelTextProxySprite.Position = new Vector2(2280f, ((720f - ScreenDimensions.MidY) / 2) + ScreenDimensions.MidY);
+									levelTextProxySprite.Position = new Vector2(2280f, ((ScreenDimensions.Height - ScreenDimensions.MidY) / 2) + ScreenDimensions.MidY);
 									levelTextProxySprite.Velocity = new Vector2(-200f, 0);
 									
 									levelLabel2.FontText = this.levelName;
@@ -1405,7 +1405,7 @@ namespace Rocketgirl
 													
 													sprite.Enabled = true;
 													
-													sprite.FrameIndex = Randomizer.Instance.Next((int)(sprite.MaxFrameIndex / 2));
+													sprite.FrameIndex = Randomizer.Instance.Next(sprite.MaxFrameIndex / 2);
 
 													sprite.FrameIndexVelocity = Randomizer.NextFloat(0.125f, 0.5f);
 													
@@ -2063,28 +2063,28 @@ namespace Rocketgirl
 								{
 									// Enemies on frame 4 (shots) trail shrapnel every other tick,
 									// taking its colour.
-									var tempSprite = nextSpriteFromArray(shrapnels);
+									var shrapnel = nextSpriteFromArray(shrapnels);
 									
-									if (tempSprite != null)
+									if (shrapnel != null)
 									{
-										tempSprite.Color = sprite.Color;
+										shrapnel.Color = sprite.Color;
 										
-										tempSprite.Position = sprite.Position + new Vector2(0, Randomizer.NextFloat(-sprite.Height / 3, sprite.Height / 3));
+										shrapnel.Position = sprite.Position + new Vector2(0, Randomizer.NextFloat(-sprite.Height / 3, sprite.Height / 3));
 										
-										tempSprite.Scale = Randomizer.NextFloat(2.25f, 7.5f);
+										shrapnel.Scale = Randomizer.NextFloat(2.25f, 7.5f);
 										
-										var alphaVelocityDivisor = (float)Randomizer.NextFloat(2.0f, 4.0f);
+										var alphaVelocityDivisor = Randomizer.NextFloat(2.0f, 4.0f);
 										
-										tempSprite.Acceleration = new Vector2(Randomizer.NextFloat(-100, -10), 0);
+										shrapnel.Acceleration = new Vector2(Randomizer.NextFloat(-100, -10), 0);
 										
 										// The shrapnel fades to zero over alphaVelocityDivisor
 										// time units, and its velocity is divided by the same
 										// number, so short-lived pieces are also slow.
-										tempSprite.AlphaVelocity = -tempSprite.Alpha / alphaVelocityDivisor;
+										shrapnel.AlphaVelocity = -shrapnel.Alpha / alphaVelocityDivisor;
 										
-										tempSprite.Velocity = sprite.Velocity + new Vector2(-300, tempSprite.Position.Y - sprite.Position.Y);
+										shrapnel.Velocity = sprite.Velocity + new Vector2(-300, shrapnel.Position.Y - sprite.Position.Y);
 										
-										tempSprite.Velocity /= alphaVelocityDivisor;
+										shrapnel.Velocity /= alphaVelocityDivisor;
 									}
 								}
 								
@@ -2190,8 +2190,8 @@ namespace Rocketgirl
 							{
 								// A fan of five beams runs from a random top-edge point to one of
 								// two bottom anchors. The top points step 25 apart.
-								var a = new Vector2(Randomizer.NextFloat(0, 1280), 0);
-								var b = Randomizer.CoinFlip() ? new Vector2(100, 720) : new Vector2(1180, 720);
+								var a = new Vector2(Randomizer.NextFloat(0, ScreenDimensions.Width), 0);
+								var b = Randomizer.CoinFlip() ? new Vector2(100, ScreenDimensions.Height) : new Vector2(1180, ScreenDimensions.Height);
 								
 								for (var i = 0; i < 5; ++i)
 								{
@@ -2234,8 +2234,8 @@ namespace Rocketgirl
 							// turns.
 							if (doBeat2 && ! doBeat)
 							{
-								var a = new Vector2(Randomizer.NextFloat(0, 1280), 0);
-								var b = Randomizer.CoinFlip() ? new Vector2(100, 720) : new Vector2(1180, 720);
+								var a = new Vector2(Randomizer.NextFloat(0, ScreenDimensions.Width), 0);
+								var b = Randomizer.CoinFlip() ? new Vector2(100, ScreenDimensions.Height) : new Vector2(1180, ScreenDimensions.Height);
 								
 								for (var i = 0; i < 5; ++i)
 								{
@@ -2275,7 +2275,7 @@ namespace Rocketgirl
 							// On average one strike per 60 frames.
 							if (Randomizer.Instance.Next(60) == 0)
 							{
-								LightningStrikeAt(new Vector2(Randomizer.NextFloat(0, 1280), 0));
+								LightningStrikeAt(new Vector2(Randomizer.NextFloat(0, ScreenDimensions.Width), 0));
 							}
 						}
 						
@@ -2470,7 +2470,7 @@ namespace Rocketgirl
 						// an open screen (0 and 720). For example, a floor rock at column 10 sets
 						// every column up to the next rock.
 						var minY = 0f;
-						var maxY = 720f;
+						var maxY = ScreenDimensions.Height;
 						
 						// Hard-coded 1280 must equal ScreenDimensions.Width, which sizes the loop
 						// that cleared the arrays.
@@ -2565,11 +2565,11 @@ namespace Rocketgirl
 									
 									puff.Depth = 0.095f;
 									
-									puff.Position = girl.Position + new Vector2(-68, 38 - (float)Math.Sin(girl.Rotation) * 75);
+									puff.Position = girl.Position + new Vector2(ROCKETGIRL_SMOKE_OFFSET_X, ROCKETGIRL_SMOKE_OFFSET_Y - (float)Math.Sin(girl.Rotation) * 75);
 									
 									puff.Velocity = new Vector2(Randomizer.NextFloat(-900, -500), Randomizer.Instance.Next(-100, NUM_ENEMIES));
 									
-									var lifespan = (float)Randomizer.NextFloat(1, 3);
+									var lifespan = Randomizer.NextFloat(1, 3);
 									
 									puff.Alpha = 0.8f;
 
@@ -2588,23 +2588,23 @@ namespace Rocketgirl
 								{
 									if (didTakeControlThisFrame)
 									{
-										var weaponRotation = player.Rotation;
+										var thrustRotation = player.Rotation;
 										
 										// The thrust pushes along the rotation and is scaled by
 										// frame time. Its result is clamped to ±200 horizontally
 										// and to the difficulty y range.
-										var weaponVelocity = player.Velocity.X + ((float)Math.Cos(weaponRotation) * 100) * systemSecondsElapsed;
+										var velocityX = player.Velocity.X + ((float)Math.Cos(thrustRotation) * 100) * frameRateScale;
 										
-										if (weaponVelocity < -200)
+										if (velocityX < -200)
 										{
-											weaponVelocity = -200;
+											velocityX = -200;
 										}
-										else if (weaponVelocity > 200)
+										else if (velocityX > 200)
 										{
-											weaponVelocity = 200;
+											velocityX = 200;
 										}
 										
-										var velocityY  = player.Velocity.Y + ((float)Math.Sin(weaponRotation) * 200) * systemSecondsElapsed;
+										var velocityY  = player.Velocity.Y + ((float)Math.Sin(thrustRotation) * 200) * frameRateScale;
 										
 										if (velocityY < difficulty_player_velocity_y_min)
 										{
@@ -2615,7 +2615,7 @@ namespace Rocketgirl
 											velocityY  = difficulty_player_velocity_y_max;
 										}
 						
-										player.Velocity = new Vector2(weaponVelocity, velocityY);
+										player.Velocity = new Vector2(velocityX, velocityY);
 
 										soundEffectShot.Play(DEPTH_ENEMIES_REAR, Randomizer.NextFloat(-0.5f, 0.5f), 0);
 									}
@@ -2625,7 +2625,7 @@ namespace Rocketgirl
 						
 						// Damping acceleration opposes the current velocity, twice as strongly on
 						// x as on y.
-						player.Acceleration = new Vector2(player.Velocity.X * -2f, player.Velocity.Y * -1f) * systemSecondsElapsed;
+						player.Acceleration = new Vector2(player.Velocity.X * -2f, player.Velocity.Y * -1f) * frameRateScale;
 					
 						// Without thrust, upward velocity is cancelled at once, so the player only
 						// rises while A is held.
@@ -2639,11 +2639,11 @@ namespace Rocketgirl
 						// middle instead.
 						if (player_did_take_control && timeUntilNextLevel > TimeSpan.Zero)
 						{
-							player.Velocity += new Vector2((playerPositionBaseX - player.Position.X) / 3 , difficulty_player_gravity + difficulty_world_speed_y) * systemSecondsElapsed;
+							player.Velocity += new Vector2((playerPositionBaseX - player.Position.X) / 3 , difficulty_player_gravity + difficulty_world_speed_y) * frameRateScale;
 						}
 						else
 						{
-							player.Velocity += new Vector2((playerPositionBaseX - player.Position.X) / 3 , (ScreenDimensions.MidY - player.Position.Y) / 3) * systemSecondsElapsed;
+							player.Velocity += new Vector2((playerPositionBaseX - player.Position.X) / 3 , (ScreenDimensions.MidY - player.Position.Y) / 3) * frameRateScale;
 						}
 						
 						// clamp velocity
@@ -2936,8 +2936,8 @@ namespace Rocketgirl
 										
 										sprite.IsDestructible = false;
 										
-										var shooterY1 = (float)0;
-										var shooterY2 = (float)720;
+										var shooterY1 = ScreenDimensions.MinY;
+										var shooterY2 = ScreenDimensions.Height;
 										
 										if (wallProxyBottom.Enabled)
 										{
@@ -3212,14 +3212,14 @@ namespace Rocketgirl
 						{
 							if (sprite.Enabled && ! sprite.IsDead)
 							{
-								var vector = player.Position - sprite.Position;
+								var direction = player.Position - sprite.Position;
 								
-								vector.Normalize();
+								direction.Normalize();
 								
 								// Atan of y/x only gives -π/2..π/2, so shooters face the same way
 								// whichever side the player is on. Turning is limited to π/100 rad
 								// per frame.
-								var angle = (float)Math.Atan(vector.Y / vector.X);
+								var angle = (float)Math.Atan(direction.Y / direction.X);
 								
 								sprite.Rotation = MathHelper.Clamp(angle, sprite.Rotation - 0.03141593f, sprite.Rotation + 0.03141593f);
 							}
@@ -3283,10 +3283,10 @@ namespace Rocketgirl
 								
 								if (trex.Enabled)
 								{
-									var vector = player.Position - trex.HeadPosition;
-									vector.Normalize();
+									var headDirection = player.Position - trex.HeadPosition;
+									headDirection.Normalize();
 									
-									var trexDesiredRotation = (float)Math.Atan(vector.Y / vector.X);
+									var trexDesiredRotation = (float)Math.Atan(headDirection.Y / headDirection.X);
 									
 									// The T. rex turns toward the player's direction at most π/120
 									// per frame, and snaps once within that step.
@@ -3440,7 +3440,7 @@ namespace Rocketgirl
 									// spin. The board flies off separately.
 									girl.IsDead = true;
 									
-									girl.FrameIndex = 30;
+									girl.FrameIndex = GIRL_FRAMES_DIED_START;
 									
 									girl.FrameIndexVelocity = 0.5f;
 									
@@ -3494,9 +3494,9 @@ namespace Rocketgirl
 						{
 							// The death animation loops frames 30–74 and freezes at 74. The frame
 							// 89 check only applies if some other code sets a frame past 74.
-							if (girl.FrameIndex > 74)
+							if (girl.FrameIndex > GIRL_FRAMES_DIED_END)
 							{
-								girl.FrameIndex = 30;
+								girl.FrameIndex = GIRL_FRAMES_DIED_START;
 							}
 							
 							if (girl.FrameIndex == 89)
@@ -3504,14 +3504,14 @@ namespace Rocketgirl
 								girl.FrameIndexVelocity = DEPTH_ENEMIES;
 							}
 							
-							if (girl.FrameIndex == 74)
+							if (girl.FrameIndex == GIRL_FRAMES_DIED_END)
 							{
 								girl.FrameIndexVelocity = 0;
 							}
 							
 							// A new life starts once the falling girl leaves the left edge or the
 							// bottom.
-							if (girl.Position.X < 0 || girl.Position.Y > 720)
+							if (girl.Position.X < 0 || girl.Position.Y > ScreenDimensions.Height)
 							{
 								MyGame.GlobalCamera2D.ZoomTarget = 1;
 								MyGame.GlobalCamera2D.RotationTarget = 0;
@@ -3532,7 +3532,7 @@ namespace Rocketgirl
 							{
 								// Enemies go once fully past the left edge, or above or below the
 								// 720 screen by a full height.
-								if (sprite.Position.X + sprite.Width < 0 || sprite.Position.Y + sprite.Height < 0 || sprite.Position.Y - sprite.Height > 720)
+								if (sprite.Position.X + sprite.Width < 0 || sprite.Position.Y + sprite.Height < 0 || sprite.Position.Y - sprite.Height > ScreenDimensions.Height)
 								{
 									sprite.Enabled = false;
 									
@@ -3545,7 +3545,7 @@ namespace Rocketgirl
 						{
 							if (sprite.Enabled)
 							{
-								if (sprite.Position.X + sprite.Width < 0 || sprite.Position.Y + sprite.Height < 0 || sprite.Position.Y - sprite.Height > 720)
+								if (sprite.Position.X + sprite.Width < 0 || sprite.Position.Y + sprite.Height < 0 || sprite.Position.Y - sprite.Height > ScreenDimensions.Height)
 								{
 									sprite.Enabled = false;
 									
@@ -3560,7 +3560,7 @@ namespace Rocketgirl
 							{
 								// Proxies are kept until 500 past the left edge, since they may
 								// lead their shooters.
-								if (sprite.Position.X + sprite.Width < -500 || sprite.Position.Y + sprite.Height < 0 || sprite.Position.Y - sprite.Height > 720)
+								if (sprite.Position.X + sprite.Width < -500 || sprite.Position.Y + sprite.Height < 0 || sprite.Position.Y - sprite.Height > ScreenDimensions.Height)
 								{
 									sprite.Enabled = false;
 									
@@ -3573,7 +3573,7 @@ namespace Rocketgirl
 						{
 							if (sprite.Enabled)
 							{
-								if (sprite.Position.X + sprite.Width < 0 || sprite.Position.Y + sprite.Height < 0 || sprite.Position.Y - sprite.Height > 720)
+								if (sprite.Position.X + sprite.Width < 0 || sprite.Position.Y + sprite.Height < 0 || sprite.Position.Y - sprite.Height > ScreenDimensions.Height)
 								{
 									sprite.Enabled = false;
 									
@@ -3602,9 +3602,9 @@ namespace Rocketgirl
 						{
 							player.Position = new Vector2(player.Position.X, 0 + player.Height);
 						}
-						else if (player.Position.Y > 720 - player.Height)
+						else if (player.Position.Y > ScreenDimensions.Height - player.Height)
 						{
-							player.Position = new Vector2(player.Position.X, 720 - player.Height);
+							player.Position = new Vector2(player.Position.X, ScreenDimensions.Height - player.Height);
 						}
 						
 						if (! player_dead)
@@ -3676,10 +3676,10 @@ namespace Rocketgirl
 							
 							var angle = girl.Rotation + ROCKETGIRL_ROCKET_ROTATION_OFFSET;
 
-							var vector1 = new Vector2(500, 0);
-							vector1 *= Randomizer.NextFloat(DEPTH_PLAYER, 1.0f);
+							var targetOffset = new Vector2(ROCKETGIRL_TARGET_OFFSET_X, ROCKETGIRL_TARGET_OFFSET_Y);
+							targetOffset *= Randomizer.NextFloat(DEPTH_PLAYER, 1.0f);
 							
-							target.Position = girl.Position + new Vector2((float)Math.Cos(angle) * vector1.Length(), (float)Math.Sin(angle) * vector1.Length());
+							target.Position = girl.Position + new Vector2((float)Math.Cos(angle) * targetOffset.Length(), (float)Math.Sin(angle) * targetOffset.Length());
 							
 							board.Visible = false;
 						}
@@ -3788,7 +3788,7 @@ namespace Rocketgirl
 							{
 								puff.Color = Color.White;
 								
-								puff.Position = girl.Position + new Vector2(-68, 38);
+								puff.Position = girl.Position + new Vector2(ROCKETGIRL_SMOKE_OFFSET_X, ROCKETGIRL_SMOKE_OFFSET_Y);
 								
 								puff.Velocity = new Vector2(Randomizer.NextFloat(-1000, -800), 0);
 								
@@ -3816,7 +3816,7 @@ namespace Rocketgirl
 							{
 								puff.Color = Color.White;
 								
-								puff.Position = girl.Position + new Vector2(-68, 38);
+								puff.Position = girl.Position + new Vector2(ROCKETGIRL_SMOKE_OFFSET_X, ROCKETGIRL_SMOKE_OFFSET_Y);
 								
 								puff.Velocity = new Vector2(-(float)Math.Cos(player.Rotation) * 1750, -(float)Math.Sin(player.Rotation) * 500);
 								
@@ -3913,10 +3913,10 @@ namespace Rocketgirl
 						
 						var angleComplete = girl.Rotation + ROCKETGIRL_ROCKET_ROTATION_OFFSET;
 
-						var vector1Complete = new Vector2(500, 0);
-						vector1Complete *= Randomizer.NextFloat(DEPTH_PLAYER, 1.0f);
+						var targetOffsetComplete = new Vector2(ROCKETGIRL_TARGET_OFFSET_X, ROCKETGIRL_TARGET_OFFSET_Y);
+						targetOffsetComplete *= Randomizer.NextFloat(DEPTH_PLAYER, 1.0f);
 						
-						target.Position = girl.Position + new Vector2((float)Math.Cos(angleComplete) * vector1Complete.Length(), (float)Math.Sin(angleComplete) * vector1Complete.Length());
+						target.Position = girl.Position + new Vector2((float)Math.Cos(angleComplete) * targetOffsetComplete.Length(), (float)Math.Sin(angleComplete) * targetOffsetComplete.Length());
 						
 						board.Visible = false;
 						
@@ -3959,7 +3959,7 @@ namespace Rocketgirl
 						
 						// Once the player is past the right edge, a 3-unit fade to white starts.
 						// Its end moves on to the next level or the ending.
-						if (player.Position.X > 1280 && screenFader.Alpha == 0)
+						if (player.Position.X > ScreenDimensions.Width && screenFader.Alpha == 0)
 						{
 							screenFader.Color = Color.White;
 							screenFader.FadeIn(3);

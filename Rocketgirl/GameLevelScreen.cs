@@ -449,8 +449,8 @@ namespace Rocketgirl
             loadingSprite.Depth = 0.0001f;
             loadingSprite.Enabled = false;
             loadingSprite.Position = new Vector2(ScreenDimensions.MidX, ScreenDimensions.MidY);
-            loadingSprite.ScaleX = 1280;
-            loadingSprite.ScaleY = 720;
+            loadingSprite.ScaleX = ScreenDimensions.Width;
+            loadingSprite.ScaleY = ScreenDimensions.Height;
             loadingSprite.SpriteBatch = game.spriteBatchOverlay;
             loadingSprite.Visible = false;
             components.Add(loadingSprite);
@@ -544,7 +544,7 @@ namespace Rocketgirl
                 // The bars sit 5 pixels apart and are 4 pixels wide, leaving a 1-pixel gap; bar 10
                 // is at x = 50. y = 720 is the bottom edge of the 1280x720 area that loadingSprite
                 // covers.
-                bar.Position = new Vector2(i * 5, 720);
+                bar.Position = new Vector2(i * 5, ScreenDimensions.Height);
                 bar.ScaleX = 4;
                 bar.Visible = true;
                 equalizerBars.Add(bar);
@@ -832,8 +832,7 @@ namespace Rocketgirl
             upgradeDialog.Reset();
 
             // The high score shown always comes from slot 0, whatever level is being played.
-            HighScoreData highScoreData = HighScoreData.LoadHighScores();
-            highScore = highScoreData.HighScoreForLevel[0];
+            highScore = HighScoreData.LoadHighScores().HighScoreForLevel[0];
 
             DidReachEnding = false;
             ShouldUpgrade = false;

@@ -1230,12 +1230,12 @@ namespace RighteousRocket
 
             for (int i = 0; i < NUM_SHOOTERS; ++i)
             {
-                ShooterSprite ss = new ShooterSprite(Game);
-                ss.Depth = DEPTH_ENEMIES;
-                ss.Enabled = false;
-                ss.Visible = false;
-                this.shooters.Add(ss);
-                this.components.Add(ss);
+                ShooterSprite shooter = new ShooterSprite(Game);
+                shooter.Depth = DEPTH_ENEMIES;
+                shooter.Enabled = false;
+                shooter.Visible = false;
+                this.shooters.Add(shooter);
+                this.components.Add(shooter);
             }
 
             // screen fader
@@ -1779,8 +1779,8 @@ namespace RighteousRocket
             this.soundEffectThunderClose = Game.Content.Load<SoundEffect>("thunder_14");
             this.soundEffectThunderDistant = Game.Content.Load<SoundEffect>("thunder03");
 
-            SpriteFont scorefont = Game.Content.Load<SpriteFont>("Segoe WP Semibold 72");
-            this.levelLabel = new TextHelper(scorefont, "", new Vector2(ScreenDimensions.MaxX, ScreenDimensions.MidY), TextAlignment.MiddleCenter, 1.0F, Color.White);
+            SpriteFont segoeWp72 = Game.Content.Load<SpriteFont>("Segoe WP Semibold 72");
+            this.levelLabel = new TextHelper(segoeWp72, "", new Vector2(ScreenDimensions.MaxX, ScreenDimensions.MidY), TextAlignment.MiddleCenter, 1.0F, Color.White);
             this.levelLabel.Depth = DEPTH_LABELS;
             this.levelLabel.Visible = false;
 
@@ -1794,22 +1794,22 @@ namespace RighteousRocket
             this.levelLabel2.Depth = DEPTH_LABELS;
             this.levelLabel2.Visible = false;
 
-            SpriteFont epicfont = Game.Content.Load<SpriteFont>("ScoreFont");
+            SpriteFont scoreFont = Game.Content.Load<SpriteFont>("ScoreFont");
             for (int i = 0; i < 3; ++i)
             {
-                TextHelper thisTextHelper = new TextHelper(epicfont, "PAUSED", new Vector2(ScreenDimensions.MaxX, ScreenDimensions.MidY), TextAlignment.MiddleLeft, 1.0F, Color.White);
+                TextHelper thisTextHelper = new TextHelper(scoreFont, "PAUSED", new Vector2(ScreenDimensions.MaxX, ScreenDimensions.MidY), TextAlignment.MiddleLeft, 1.0F, Color.White);
                 thisTextHelper.Depth = DEPTH_POWERUPLABELS;
                 thisTextHelper.fontPosition = new Vector2(ScreenDimensions.MinX + (ScreenDimensions.Width * 0.1F) + 30 + (i * 100), ScreenDimensions.MaxY - (ScreenDimensions.Height * 0.1F));
                 thisTextHelper.Visible = false;
                 powerupLabels.Add(thisTextHelper);
             }
 
-            this.scoreLabel = new TextHelper(epicfont, "", new Vector2(ScreenDimensions.MaxX, ScreenDimensions.MidY), TextAlignment.MiddleLeft, 1.0F, Color.White);
+            this.scoreLabel = new TextHelper(scoreFont, "", new Vector2(ScreenDimensions.MaxX, ScreenDimensions.MidY), TextAlignment.MiddleLeft, 1.0F, Color.White);
             this.scoreLabel.Depth = DEPTH_LABELS;
             this.scoreLabel.fontPosition = new Vector2(ScreenDimensions.MinX + (ScreenDimensions.Width * 0.1F), ScreenDimensions.MinY + (ScreenDimensions.Height * 0.1F));
             this.scoreLabel.Visible = true;
 
-            this.highScoreLabel = new TextHelper(epicfont, "", new Vector2(ScreenDimensions.MidX, ScreenDimensions.MidY), TextAlignment.MiddleCenter, 1.0F, Color.White);
+            this.highScoreLabel = new TextHelper(scoreFont, "", new Vector2(ScreenDimensions.MidX, ScreenDimensions.MidY), TextAlignment.MiddleCenter, 1.0F, Color.White);
             this.highScoreLabel.Depth = DEPTH_LABELS;
             this.highScoreLabel.fontPosition = new Vector2(ScreenDimensions.MidX, ScreenDimensions.MinY + (ScreenDimensions.Height * 0.1F));
             this.highScoreLabel.Visible = true;
@@ -2528,7 +2528,7 @@ namespace RighteousRocket
 
             // Frame-rate scale relative to 60 fps: a 1/60 s frame gives 1.0 and a 1/30 s frame
             // gives 2.0.
-            float dx = ((float)gameTime.ElapsedGameTime.TotalSeconds / (1.0F / 60.0F));
+            float frameRateScale = ((float)gameTime.ElapsedGameTime.TotalSeconds / (1.0F / 60.0F));
 
             _worldSpeed = new Vector2(this.difficulty_world_speed_x, this.difficulty_world_speed_y);
 
@@ -3022,7 +3022,7 @@ namespace RighteousRocket
                                             newSprite.Color = sprite.Color;
                                             newSprite.Position = sprite.Position + new Vector2(0, Randomizer.NextFloat(-sprite.Height/3, sprite.Height/3));
                                             newSprite.Scale = Randomizer.NextFloat(2.25F, 7.5F);
-                                            float lifespanSeconds = (float)Randomizer.NextFloat(2, 4);
+                                            float lifespanSeconds = Randomizer.NextFloat(2, 4);
                                             newSprite.Acceleration = new Vector2(Randomizer.NextFloat(-100, -10), 0);
                                             newSprite.AlphaVelocity = -newSprite.Alpha / (lifespanSeconds);
                                             newSprite.Velocity = sprite.Velocity + new Vector2(-300, newSprite.Position.Y - sprite.Position.Y);
@@ -3705,7 +3705,7 @@ namespace RighteousRocket
                         #region board & gamepad
 
                         bool shouldBoardAccelerate = false;
-                        bool shouldFireBullet = false;
+                        bool didPlayExplosionSound = false;
                         // Fixed target angle of -30 degrees (asin 0.5 = π/6). The player rotation
                         // eases toward it below.
                         float boardAngle = -(float)Math.Asin(0.5F);
@@ -3794,7 +3794,7 @@ namespace RighteousRocket
 
                                     // Thrust along the board angle, clamped to ±200 px/s
                                     // horizontally and to the difficulty range vertically.
-                                    float newXVelocity = player.Velocity.X + ((float)Math.Cos(playerBoard.Rotation) * 100) * dx;
+                                    float newXVelocity = player.Velocity.X + ((float)Math.Cos(playerBoard.Rotation) * 100) * frameRateScale;
                                     if (newXVelocity < -200)
                                     {
                                         newXVelocity = -200;
@@ -3804,7 +3804,7 @@ namespace RighteousRocket
                                         newXVelocity = 200;
                                     }
 
-                                    float newYVelocity = player.Velocity.Y + ((float)Math.Sin(playerBoard.Rotation) * 200) * dx;
+                                    float newYVelocity = player.Velocity.Y + ((float)Math.Sin(playerBoard.Rotation) * 200) * frameRateScale;
                                     if (newYVelocity < this.difficulty_player_velocity_y_min)
                                     {
                                         newYVelocity = this.difficulty_player_velocity_y_min;
@@ -3828,7 +3828,7 @@ namespace RighteousRocket
 
                         // Drag: twice the X velocity and once the Y velocity, scaled by the frame
                         // factor.
-                        this.player.Acceleration = new Vector2(this.player.Velocity.X * -2, this.player.Velocity.Y * -1) * dx;
+                        this.player.Acceleration = new Vector2(this.player.Velocity.X * -2, this.player.Velocity.Y * -1) * frameRateScale;
                         // Releasing thrust cancels any upward motion at once, so the rocket drops
                         // as soon as A is let go.
                         if (!shouldBoardAccelerate && this.player.Velocity.Y < 0)
@@ -3840,11 +3840,11 @@ namespace RighteousRocket
                         // toward the screen middle instead.
                         if (this.player_did_take_control && this.timeUntilNextLevel > TimeSpan.Zero)
                         {
-                            this.player.Velocity += new Vector2((this.playerPositionBaseX - this.player.Position.X) / 3, this.difficulty_player_gravity + this.difficulty_world_speed_y) * dx;
+                            this.player.Velocity += new Vector2((this.playerPositionBaseX - this.player.Position.X) / 3, this.difficulty_player_gravity + this.difficulty_world_speed_y) * frameRateScale;
                         }
                         else
                         {
-                            this.player.Velocity += new Vector2((this.playerPositionBaseX - this.player.Position.X) / 3, (ScreenDimensions.MidY - this.player.Position.Y) / 3) * dx;
+                            this.player.Velocity += new Vector2((this.playerPositionBaseX - this.player.Position.X) / 3, (ScreenDimensions.MidY - this.player.Position.Y) / 3) * frameRateScale;
                         }
                         // clamp velocities
                         float newX = this.player.Velocity.X, newY = this.player.Velocity.Y;
@@ -4033,16 +4033,16 @@ namespace RighteousRocket
                                         didCollide = true;
                                     }
 
-                                    foreach (Sprite bullet in this.enemies)
+                                    foreach (Sprite enemy in this.enemies)
                                     {
-                                        if (bullet.Enabled)
+                                        if (enemy.Enabled)
                                         {
                                             // Shooters die when hit by a non-bumper enemy or by a
                                             // rock, and take on its velocity before exploding.
-                                            if (bullet.BoundingBox.Intersects(shooter.BoundingBox) && !bullet.IsBumper)
+                                            if (enemy.BoundingBox.Intersects(shooter.BoundingBox) && !enemy.IsBumper)
                                             {
                                                 didCollide = true;
-                                                shooter.Velocity = bullet.Velocity;
+                                                shooter.Velocity = enemy.Velocity;
                                             }
                                         }
                                     }
@@ -4310,7 +4310,7 @@ namespace RighteousRocket
 
                                 if (Randomizer.OneIn(300))
                                 {
-                                    shooter.ProxySprite.Position = new Vector2(Randomizer.NextFloat(ScreenDimensions.MidX, ScreenDimensions.MaxX - ((float)ScreenDimensions.Width * 300 / 1280)), Randomizer.NextFloat(minSpriteY, maxSpriteY));
+                                    shooter.ProxySprite.Position = new Vector2(Randomizer.NextFloat(ScreenDimensions.MidX, ScreenDimensions.MaxX - (ScreenDimensions.Width * 300 / 1280)), Randomizer.NextFloat(minSpriteY, maxSpriteY));
                                 }
                                 else
                                 {
@@ -4369,11 +4369,11 @@ namespace RighteousRocket
                         {
                             if (shooter.Enabled && !shooter.IsDead)
                             {
-                                Vector2 distance = this.player.Position - shooter.Position;
-                                distance.Normalize();
+                                Vector2 direction = this.player.Position - shooter.Position;
+                                direction.Normalize();
                                 // Atan of dy/dx ignores which side the player is on, so the angle
                                 // stays within ±90 degrees. It turns at most π/100 per frame.
-                                float angle = (float)Math.Atan(distance.Y / distance.X);
+                                float angle = (float)Math.Atan(direction.Y / direction.X);
                                 shooter.Rotation = MathHelper.Clamp(angle, shooter.Rotation - (float)Math.PI / 100, shooter.Rotation + (float)Math.PI / 100);
                             }
                         }
@@ -4414,9 +4414,9 @@ namespace RighteousRocket
                                                     sprite.Velocity = shot.Velocity / 3;
                                                     // At most one explosion sound per frame, however
                                                     // many hits land.
-                                                    if (!shouldFireBullet)
+                                                    if (!didPlayExplosionSound)
                                                     {
-                                                        shouldFireBullet = true;
+                                                        didPlayExplosionSound = true;
                                                         this.soundEffectExplode.Play(0.5F, Randomizer.NextFloat(-0.5F, 0.5F), 0);
                                                     }
                                                 }
@@ -4426,9 +4426,9 @@ namespace RighteousRocket
                                                     this.explode2(sprite, 200, 400, 4);
                                                     this.score += 10000;
                                                     sprite.Kill(shot);
-                                                    if (!shouldFireBullet)
+                                                    if (!didPlayExplosionSound)
                                                     {
-                                                        shouldFireBullet = true;
+                                                        didPlayExplosionSound = true;
                                                         this.soundEffectExplode.Play(0.7F, Randomizer.NextFloat(-0.5F, 0.5F), 0);
                                                     }
 
@@ -4511,9 +4511,9 @@ namespace RighteousRocket
                             }
                             if (this.trex.Enabled)
                             {
-                                Vector2 headDistance = this.player.Position - this.trex.HeadPosition;
-                                headDistance.Normalize();
-                                float headAngle = (float)Math.Atan(headDistance.Y / headDistance.X);
+                                Vector2 headDirection = this.player.Position - this.trex.HeadPosition;
+                                headDirection.Normalize();
+                                float headAngle = (float)Math.Atan(headDirection.Y / headDirection.X);
                                 // Head tracking snaps within 3 degrees; otherwise it turns π/120
                                 // per frame.
                                 if (Math.Abs(headAngle - this.trex.Rotation) < (Math.PI * 3 / 180))
@@ -4828,7 +4828,7 @@ namespace RighteousRocket
                             float oldAngle = this.board.Rotation;
                             // Board tilt follows vertical speed: asin(vy / 2000), so 400 px/s
                             // gives about 0.2 rad. The change is limited to 0.13 rad per frame.
-                            this.board.Rotation = (float)Math.Asin((float)this.player.Velocity.Y / 200 / 10);
+                            this.board.Rotation = (float)Math.Asin(this.player.Velocity.Y / 200 / 10);
                             if (this.board.Rotation - oldAngle < (-13 / 100F))
                             {
                                 this.board.Rotation = oldAngle - (13 / 100F);
@@ -5018,7 +5018,7 @@ namespace RighteousRocket
                         this.playerBoundingBox.Position = this.player.Position + new Vector2(20, 25);
                         board.Position = girl.Position + new Vector2(15, 140);
                         float oldAngle2 = this.board.Rotation;
-                        this.board.Rotation = (float)Math.Asin((float)this.player.Velocity.Y / 200 / 10);
+                        this.board.Rotation = (float)Math.Asin(this.player.Velocity.Y / 200 / 10);
                         if (this.board.Rotation - oldAngle2 < (-13 / 100F))
                         {
                             this.board.Rotation = oldAngle2 - (13 / 100F);
@@ -5155,7 +5155,7 @@ namespace RighteousRocket
                         this.player.Velocity += new Vector2((this.playerPositionBaseX - this.player.Position.X) / 5, (ScreenDimensions.MidY - this.player.Position.Y) / 20);
                         girl.Position = this.player.Position;
                         board.Position = girl.Position + new Vector2(15, 140);
-                        this.board.Rotation = (float)Math.Asin((float)this.player.Velocity.Y / 200 / 10);
+                        this.board.Rotation = (float)Math.Asin(this.player.Velocity.Y / 200 / 10);
                         if (MediaPlayer.GameHasControl)
                         {
                             if (MediaPlayer.Volume > 0)

@@ -104,22 +104,22 @@ namespace RighteousRocket
                 {
                     // Front view: scale runs from a third of baseScale at the near end to
                     // baseScale at the far end, since (cos+2)/3 spans 1/3 to 1.
-                    Scale = baseScale * (-(float)Math.Cos((double)ropeAngle) + 2) / 3f;
+                    Scale = baseScale * (-(float)Math.Cos(ropeAngle) + 2) / 3f;
                 }
                 else
                 {
-                    Scale = baseScale * ((float)Math.Cos((double)ropeAngle) + 2) / 3f;
+                    Scale = baseScale * ((float)Math.Cos(ropeAngle) + 2) / 3f;
                 }
             else
                 if (FlipHorizontally)
                 {
                     // Rear view uses the opposite cosine sign and divides by 2, so scale spans
                     // baseScale/2 to 1.5×baseScale.
-                    Scale = baseScale * ((float)Math.Cos((double)ropeAngle) + 2) / 2f;
+                    Scale = baseScale * ((float)Math.Cos(ropeAngle) + 2) / 2f;
                 }
                 else
                 {
-                    Scale = baseScale * (-(float)Math.Cos((double)ropeAngle) + 2) / 2f;
+                    Scale = baseScale * (-(float)Math.Cos(ropeAngle) + 2) / 2f;
                 }
             // A slightly greater depth keeps the rope behind the enemy.
             ropeSprite.Depth = Depth + 0.0001f;

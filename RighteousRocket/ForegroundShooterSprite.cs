@@ -65,19 +65,19 @@ namespace RighteousRocket {
 
             // Scale up and down.
             Scale = 2 + ((float)Math.PI / 2) * 
-                (MathHelper.Distance(Position.X, _targetPosition.X) / ((float)ScreenDimensions.Width / 2f));
+                (MathHelper.Distance(Position.X, _targetPosition.X) / (ScreenDimensions.Width / 2f));
 
             // Y-axis rock.
             Position = new Vector2(
                 Position.X,
                 _targetPosition.Y + (Height / 4f) * ((float)Math.PI / 2) *
-                    (MathHelper.Distance(Position.X, _targetPosition.X) / ((float)ScreenDimensions.Width / 2f)));
+                    (MathHelper.Distance(Position.X, _targetPosition.X) / (ScreenDimensions.Width / 2f)));
 
             // At the target this gives 9 × 9/8 = 10.125, so the last frame is reached, and
             // IsFiring set, whenever d ≤ 1/9.
             FrameIndex =
                 (MaxFrameIndex - MaxFrameIndex *
-                (MathHelper.Distance(Position.X, _targetPosition.X) / ((float)ScreenDimensions.Width / 2)))
+                (MathHelper.Distance(Position.X, _targetPosition.X) / (ScreenDimensions.Width / 2)))
                 * (9f / 8);
 
             if ((int) FrameIndex >= MaxFrameIndex) {

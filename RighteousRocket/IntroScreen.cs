@@ -132,25 +132,25 @@ namespace RighteousRocket
         }
         protected override void LoadContent()
         {
-            SpriteFont localHiscoreFont =
+            SpriteFont scoreFont =
                 Game.Content.Load<SpriteFont>("ScoreFont");
-            SpriteFont localScoreFont = Game.Content.Load<SpriteFont>("RegularFont");
+            SpriteFont regularFont = Game.Content.Load<SpriteFont>("RegularFont");
             texture_instructions = contentManager.Load<Texture2D>("instructions");
             introSong = Game.Content.Load<Song>("songs\\AE_036AP-01_GARAGE_5");
 
-            loadingLabel = new TextHelper(localScoreFont, "loading", titleText.Position + new Vector2(-30, 48),
+            loadingLabel = new TextHelper(regularFont, "loading", titleText.Position + new Vector2(-30, 48),
                 TextAlignment.TopLeft, 1f, Color.White);
             loadingLabel.Depth = DEPTH_LOADING_LABEL;
             loadingLabel.Visible = false;
             titleLabel = new TextHelper(
-                localHiscoreFont, "",
+                scoreFont, "",
                 new Vector2(ScreenDimensions.MinX + ScreenDimensions.Width * 0.1f, ScreenDimensions.MinY + ScreenDimensions.Height * 0.1f + 50),
                 TextAlignment.TopLeft, 1f, Color.White);
             titleLabel.Depth = DEPTH_TITLE_TEXT;
             titleLabel.Visible = false;
             titleLabelPosition = titleLabel.fontPosition;
             centerLabel = new TextHelper(
-                localScoreFont, @"Copyright 2012 NorraRa LLC",
+                regularFont, @"Copyright 2012 NorraRa LLC",
                 new Vector2(ScreenDimensions.MidX, ScreenDimensions.MidY),
                 TextAlignment.MiddleCenter, 1f, Color.White);
             centerLabel.Depth = DEPTH_TITLE_TEXT;

@@ -135,21 +135,21 @@ namespace RighteousRocket
 
             HighScoreData highScoreData = HighScoreData.LoadHighScores();
 
-            int x = 1;
+            int level = 1;
             // i steps 240, 480 for two levels. That puts buttons at MinX + 360 and MinX + 720.
             for (int i = 240; i <= NUM_LEVELS * 240; i += 240)
             {
-                if (x <= NUM_LEVELS)
+                if (level <= NUM_LEVELS)
                 {
-                    if (highScoreData.IsLevelUnlocked[x])
+                    if (highScoreData.IsLevelUnlocked[level])
                     {
-                        TextButton button = new TextButton(Game, "level " + x.ToString(), "menu_button", "menu_button_pressed");
+                        TextButton button = new TextButton(Game, "level " + level.ToString(), "menu_button", "menu_button_pressed");
                         button.DebugName = "menu_button";
                         button.Depth = DEPTH_OVERLAY;
                         button.Position = new Vector2(ScreenDimensions.MinX + i * 1.5f, ScreenDimensions.MidY);
                         button.PositionOffset = button.Position;
                         // Tag carries the 1-based level number passed back through worldSelected.
-                        button.Tag = x;
+                        button.Tag = level;
                         button.ButtonPressed = new TextButton.ButtonPressedDelegate(this.worldSelected);
                         button.Initialize();
                         this.components.Add(button);
@@ -167,7 +167,7 @@ namespace RighteousRocket
                         this.buttons.Add(button);
                     }
                 }
-                x++;
+                level++;
             }
 
             // Buttons are 0-based, so StartLevel 1 selects buttons[0]. This depends on one button

@@ -25,17 +25,15 @@ namespace RighteousRocket
         }
         public static Vector2 GetDisplayMode(GraphicsDevice graphicsDevice)
         {
-            Vector2 displayMode =
-                new Vector2(graphicsDevice.DisplayMode.Width, graphicsDevice.DisplayMode.Height);
-            return displayMode;
+            return new Vector2(graphicsDevice.DisplayMode.Width, graphicsDevice.DisplayMode.Height);
         }
         public static float GetLetterboxHeight(GraphicsDevice graphicsDevice)
         {
             float scale = GetScaleFactor(graphicsDevice);
-            // Despite its name, this is the scaled height; the result is the display height left
+            // This is the scaled height; the result is the display height left
             // over after scaling 720 by the width ratio.
-            float scaledWidth = Height * scale;
-            return GetDisplayMode(graphicsDevice).Y - scaledWidth;
+            float scaledHeight = Height * scale;
+            return GetDisplayMode(graphicsDevice).Y - scaledHeight;
         }
         public static float GetScaleFactor(GraphicsDevice graphicsDevice)
         {
@@ -44,8 +42,7 @@ namespace RighteousRocket
             float scaleY = displayMode.Y / Height;
             // Only the horizontal ratio is used, so a wider display is letterboxed vertically and
             // scaleY has no effect.
-            float scale = scaleX;
-            return scale;
+            return scaleX;
         }
         /// <summary>
         /// Midpoints are measured from MinX and MinY, so they hold for an offset region too.

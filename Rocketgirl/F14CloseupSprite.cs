@@ -401,9 +401,8 @@ namespace Rocketgirl
                         TargetPosition = new Vector2(0f + Randomizer.NextFloat(-512 * TargetScale, 512 * TargetScale), // This line prevents camera on player for first part of level
                             ScreenDimensions.MidY + Randomizer.NextFloat(-256 * Scale, 256 * Scale));
                     }
-                    // Reuses FRAME_CHASING_START as an odds value, a 1-in-30 chance per frame of a
-                    // fresh target.
-                    if (Randomizer.OneIn(FRAME_CHASING_START))
+                    // A 1-in-30 chance per frame of a fresh target.
+                    if (Randomizer.OneIn(30))
                     {
                         TargetScale = Randomizer.NextFloat(0.75f, 1.5f);
                         TargetPosition = new Vector2(0f + Randomizer.NextFloat(-512 * TargetScale, 512 * TargetScale), // This line prevents camera on player for first part of level
@@ -575,7 +574,7 @@ namespace Rocketgirl
                     if (TargetScale > 0.6f)
                         TargetScale = 0.6f; // limit to existing picture size
 
-                    if (Randomizer.OneIn(FRAME_CHASING_START))
+                    if (Randomizer.OneIn(30))
                     {
                         TargetScale = Randomizer.NextFloat(0.4f, 0.6f);
                         TargetPosition = new Vector2(0f + Randomizer.NextFloat(0, 960),

@@ -101,9 +101,7 @@ namespace Rocketgirl
 
                     musicBPM = 90.01;
                     difficulty_num_colors = 4;
-                    // The enemy frequency is taken from the girl blowing-frame constant, so
-                    // changing that animation constant also changes how often enemies appear.
-                    difficulty_enemy_frequency = GIRL_FRAMES_BLOWING_START;
+                    difficulty_enemy_frequency = 75;
                     difficulty_world_speed_x = -400f;
                     difficulty_tunnel_minheight = 600f;
                     timeUntilNextLevel = TimeSpan.FromSeconds(600f);
@@ -148,10 +146,10 @@ namespace Rocketgirl
                     for (int i = 0; i < NUM_GIRLS_FLOATING; i++)
                     {
                         AnimatedSprite spriteGirlFloating = new AnimatedSprite(Game);
-                        // Frame count follows NUM_MAXIMUM_LIVES, while MaxFrameIndex below is
+                        // Frame count is 15, while MaxFrameIndex below is
                         // fixed at 14; with frames numbered from 1, frame index 14 is the
                         // fifteenth added frame.
-                        for (int j = 1; j <= NUM_MAXIMUM_LIVES; j++)
+                        for (int j = 1; j <= 15; j++)
                             spriteGirlFloating.AddFrame("enemy_floating_" + j.ToString("D4"));
 
                         spriteGirlFloating.Depth = DEPTH_FOREGROUND;
@@ -164,16 +162,16 @@ namespace Rocketgirl
                     }
 
                     AnimatedSprite spriteGirlSitting1 = new AnimatedSprite(Game);
-                    // This loop starts at 0 and includes NUM_MAXIMUM_LIVES, so it adds one more
-                    // frame than the floating loop and MaxFrameIndex equal to NUM_MAXIMUM_LIVES is
+                    // This loop starts at 0 and includes 15, so it adds one more
+                    // frame than the floating loop and MaxFrameIndex equal to 15 is
                     // the last of them.
-                    for (int i = 0; i <= NUM_MAXIMUM_LIVES; i++)
+                    for (int i = 0; i <= 15; i++)
                         spriteGirlSitting1.AddFrame("enemy_sitting" + i.ToString("D4"));
 
                     spriteGirlSitting1.Depth = DEPTH_ENEMIES;
                     spriteGirlSitting1.Enabled = false;
                     spriteGirlSitting1.MinFrameIndex = 0;
-                    spriteGirlSitting1.MaxFrameIndex = NUM_MAXIMUM_LIVES;
+                    spriteGirlSitting1.MaxFrameIndex = 15;
                     spriteGirlSitting1.Visible = false;
                     spriteGirlSitting = spriteGirlSitting1;
                     components.Add(spriteGirlSitting1);
@@ -182,9 +180,9 @@ namespace Rocketgirl
                     for (int i = 0; i < 20; i++)
                     {
                         AnimatedSprite spriteGirlUplift = new AnimatedSprite(Game);
-                        // Frame count follows GIRL_FRAMES_DIED_START while MaxFrameIndex is fixed
+                        // Frame count is 30 while MaxFrameIndex is fixed
                         // at 29.
-                        for (int j = 1; j <= GIRL_FRAMES_DIED_START; j++)
+                        for (int j = 1; j <= 30; j++)
                             spriteGirlUplift.AddFrame("enemy_uplifting_" + j.ToString("D4"));
 
                         spriteGirlUplift.DebugName = "spriteGirlUplift";
@@ -208,10 +206,7 @@ namespace Rocketgirl
                         locust.Depth = DEPTH_LOCUSTS;
                         locust.Enabled = false;
                         locust.FrameIndex = 0;
-                        // The animation speed is random with the DEPTH_ENEMIES constant as its
-                        // lower bound, so changing that depth also changes the slowest locust
-                        // flap.
-                        locust.FrameIndexVelocity = Randomizer.NextFloat(DEPTH_ENEMIES, 1f);
+                        locust.FrameIndexVelocity = Randomizer.NextFloat(0.25f, 1f);
                         locust.MinFrameIndex = 0;
                         locust.MaxFrameIndex = 1;
                         locust.Visible = false;
@@ -411,7 +406,7 @@ namespace Rocketgirl
 
                     musicBPM = 143.02;
                     difficulty_num_colors = 4;
-                    difficulty_enemy_frequency = GIRL_FRAMES_BLOWING_START;
+                    difficulty_enemy_frequency = 75;
                     difficulty_world_speed_x = -400f;
                     difficulty_tunnel_minheight = 600f;
                     timeUntilNextLevel = TimeSpan.FromSeconds(600f);

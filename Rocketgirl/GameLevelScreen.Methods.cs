@@ -107,7 +107,7 @@ namespace Rocketgirl
 			{
 				Sprite sprite = components[i];
 				// Update loading progress
-				LoadingPercentComplete = (NUM_ENEMIES * i) / components.Count;
+				LoadingPercentComplete = (100 * i) / components.Count;
 				if (sprite.TextureName != null)
 				{
 					LoadingItem = sprite.TextureName;
@@ -189,7 +189,7 @@ namespace Rocketgirl
 					puff.Color = Color.White;
 					puff.Position = sprite.Position + new Vector2 (Randomizer.NextFloat (-10, 10), Randomizer.NextFloat (-10, 10));
 					puff.Velocity = new Vector2 (difficulty_world_speed_x, 0);
-					puff.Velocity += new Vector2 (Randomizer.Instance.Next (-100, NUM_ENEMIES), Randomizer.Instance.Next (-100, NUM_ENEMIES));
+					puff.Velocity += new Vector2 (Randomizer.Instance.Next (-100, 100), Randomizer.Instance.Next (-100, 100));
 					// Each puff lasts between 1 and 3. Alpha falls to zero and scale grows by 3.4
 					// over that time. For a duration of 2, alpha falls 0.4 per unit and scale
 					// grows 1.7 per unit, from 2 to 5.4.
@@ -235,7 +235,7 @@ namespace Rocketgirl
 				shrapnel.Position = position;
 				shrapnel.Velocity = new Vector2 (Randomizer.NextFloat (-150, 50), Randomizer.NextFloat (-500, 500));
 				shrapnel.Visible = true;
-				soundEffectExplode.Play (DEPTH_SHRAPNEL, Randomizer.NextFloat (-0.2f, 0.2f), 0);
+				soundEffectExplode.Play (0.4f, Randomizer.NextFloat (-0.2f, 0.2f), 0);
 			}
 		}
 
@@ -301,7 +301,7 @@ namespace Rocketgirl
 
 			// A white fade-out of the screen fader gives the lightning flash.
 			screenFader.Color = Color.White;
-			screenFader.FadeOut (Randomizer.NextFloat (DEPTH_PLAYER, DEPTH_ENEMIES_REAR));
+			screenFader.FadeOut (Randomizer.NextFloat (0.1f, 0.3f));
 		}
 
 		protected override void LoadContent()
@@ -336,7 +336,7 @@ namespace Rocketgirl
 			{
 				TextHelper powerupLabel = new TextHelper(scoreFont, STRING_PAUSE_TITLE, new Vector2(ScreenDimensions.Width, ScreenDimensions.MidY), TextAlignment.MiddleLeft, 1, Color.White);
 				powerupLabel.Depth = DEPTH_POWERUPLABELS;
-				powerupLabel.fontPosition = new Vector2(158 + i * NUM_ENEMIES, 648);
+				powerupLabel.fontPosition = new Vector2(158 + i * 100, 648);
 				powerupLabel.Visible = false;
 				powerupLabels.Add(powerupLabel);
 			}
@@ -398,7 +398,7 @@ namespace Rocketgirl
 			difficulty_obstacles_enabled = false;
 			difficulty_player_gravity = 20;
 			difficulty_player_velocity_y_min = -400;
-			difficulty_player_velocity_y_max = BOSS_MAX_STRENGTH;
+			difficulty_player_velocity_y_max = 400f;
 			difficulty_shooters_max = 0;
 			difficulty_enemies_enabled = true;
 			difficulty_floor_min_height = 720;

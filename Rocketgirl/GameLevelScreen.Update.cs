@@ -294,9 +294,7 @@ namespace Rocketgirl
 										rainSprite.effect_rain_drop_length = 10;
 										rainSprite.effect_rain_drop_thickness = 2;
 										rainSprite.effect_rain_frequency = 80;
-										// This named constant is used here as the rain speed
-										// value.
-										rainSprite.effect_rain_speed = BOSS_MAX_STRENGTH;
+										rainSprite.effect_rain_speed = 400f;
 										rainSprite.Start();
 									}
 									
@@ -371,12 +369,11 @@ namespace Rocketgirl
 									effect_lasershow = false;
 									effect_lasershow_alt = false;
 									
-									// NUM_ENEMIES is used here as the rain frequency. Restarting
-									// only when the value differs keeps Start from being called
-									// every frame.
-									if (rainSprite.effect_rain_frequency != NUM_ENEMIES)
+									// Restarting only when the value differs keeps Start from being
+									// called every frame.
+									if (rainSprite.effect_rain_frequency != 100)
 									{
-										rainSprite.effect_rain_frequency = NUM_ENEMIES;
+										rainSprite.effect_rain_frequency = 100;
 										rainSprite.Start();
 									}
 									
@@ -726,7 +723,7 @@ namespace Rocketgirl
 
 									effect_obstacle_lasers = true;
 									effect_obstacle_lasers_color = Color.LightGreen;
-									effect_obstacle_lasers_length = BOSS_MAX_STRENGTH;
+									effect_obstacle_lasers_length = 400f;
 									
 									effect_pteranodons = false;
 									
@@ -888,7 +885,7 @@ namespace Rocketgirl
 										rainSprite.effect_rain_drop_length = 10;
 										rainSprite.effect_rain_drop_thickness = 2;
 										rainSprite.effect_rain_frequency = 48;
-										rainSprite.effect_rain_speed = BOSS_MAX_STRENGTH;
+										rainSprite.effect_rain_speed = 400f;
 										rainSprite.Start();
 									}
 									
@@ -1070,7 +1067,7 @@ namespace Rocketgirl
 										rainSprite.effect_rain_drop_length = 10;
 										rainSprite.effect_rain_drop_thickness = 2;
 										rainSprite.effect_rain_frequency = 80;
-										rainSprite.effect_rain_speed = BOSS_MAX_STRENGTH;
+										rainSprite.effect_rain_speed = 400f;
 										rainSprite.Start();
 									}
 								}
@@ -1280,8 +1277,7 @@ namespace Rocketgirl
 											f14Sprite.Enabled = true;
 											
 											f14Sprite.Position = new Vector2(Randomizer.NextFloat(ScreenDimensions.MidX, 1920), ScreenDimensions.MidY + Randomizer.NextFloat(-144, 360));
-											// DEPTH_PLAYER is used here as the starting scale.
-											f14Sprite.Scale = DEPTH_PLAYER;
+											f14Sprite.Scale = 0.1f;
 											
 											f14Sprite.ScaleVelocity = 0.5f;
 											
@@ -1326,7 +1322,7 @@ namespace Rocketgirl
 													else
 													{
 														sprite.Depth = DEPTH_BACKGROUND_REAR;
-														sprite.Scale = Randomizer.NextFloat(DEPTH_SHRAPNEL, 0.6f);
+														sprite.Scale = Randomizer.NextFloat(0.4f, 0.6f);
 													}
 													
 													sprite.Velocity *= sprite.Scale;
@@ -1361,9 +1357,7 @@ namespace Rocketgirl
 										{
 											spriteGirlSitting.Enabled = true;
 											
-											// NUM_MAXIMUM_LIVES is used as the range for a random
-											// start frame.
-											spriteGirlSitting.FrameIndex = Randomizer.Instance.Next(NUM_MAXIMUM_LIVES);
+											spriteGirlSitting.FrameIndex = Randomizer.Instance.Next(15);
 											
 											spriteGirlSitting.FrameIndexVelocity = 0;
 											
@@ -1416,9 +1410,9 @@ namespace Rocketgirl
 																					wallProxyBottom.Position.Y + sprite.Height / 2);
 													
 													// Vertical speed is random between world y minus
-													// PLAYER_POSITION_BASE_X_TREX and world y minus 200.
+													// 800 and world y minus 200.
 													// That is upward when world y is 0.
-													sprite.Velocity = new Vector2(Randomizer.NextFloat(-800f, -200f), Randomizer.NextFloat(difficulty_world_speed_y - PLAYER_POSITION_BASE_X_TREX, difficulty_world_speed_y - 200f));
+													sprite.Velocity = new Vector2(Randomizer.NextFloat(-800f, -200f), Randomizer.NextFloat(difficulty_world_speed_y - 800f, difficulty_world_speed_y - 200f));
 													
 													sprite.Visible = true;
 													
@@ -1430,7 +1424,7 @@ namespace Rocketgirl
 													else
 													{
 														sprite.Depth = DEPTH_BACKGROUND_REAR;
-														sprite.Scale = Randomizer.NextFloat(DEPTH_SHRAPNEL, 0.8f);
+														sprite.Scale = Randomizer.NextFloat(0.4f, 0.8f);
 													}
 													
 													sprite.Velocity *= sprite.Scale;
@@ -1556,7 +1550,7 @@ namespace Rocketgirl
 											
 											poleDancer.FlipHorizontally = Randomizer.CoinFlip();
 											
-											poleDancer.Rotation = Randomizer.NextFloat(-0.1f, DEPTH_PLAYER);
+											poleDancer.Rotation = Randomizer.NextFloat(-0.1f, 0.1f);
 											
 											poleDancer.Scale = Randomizer.NextFloat(1.2f, 2.6f);
 											
@@ -1587,7 +1581,7 @@ namespace Rocketgirl
 									if (doBeat)
 									{
 										screenFader.Color = Color.Red;
-										screenFader.FadeOut(Randomizer.NextFloat(DEPTH_PLAYER, 0.2f));
+										screenFader.FadeOut(Randomizer.NextFloat(0.1f, 0.2f));
 									}
 								}
 								else
@@ -1718,17 +1712,17 @@ namespace Rocketgirl
 											// screen flash are tied to it.
 											sprite.Scale = foregroundShooterSprite.Scale * 5;
 											
-											sprite.ScaleVelocity = -sprite.Scale / DEPTH_ENEMIES;
+											sprite.ScaleVelocity = -sprite.Scale / 0.25f;
 											
 											sprite.Velocity = Vector2.Zero;
 											
 											sprite.Visible = true;
 											
-											soundEffectLaser.Play(DEPTH_ENEMIES_REAR, Randomizer.NextFloat(-0.5f, 0.5f), 0);
+											soundEffectLaser.Play(0.3f, Randomizer.NextFloat(-0.5f, 0.5f), 0);
 											
 											screenFader.Color = Color.LightGreen;
 											
-											screenFader.FadeOut(Randomizer.NextFloat(DEPTH_PLAYER, 0.2f));
+											screenFader.FadeOut(Randomizer.NextFloat(0.1f, 0.2f));
 										}
 									}
 								}
@@ -1812,7 +1806,7 @@ namespace Rocketgirl
 											else
 											{
 												pteranodon.Depth = DEPTH_BACKGROUND_REAR;
-												pteranodon.Scale = Randomizer.NextFloat(DEPTH_SHRAPNEL, 0.8f);
+												pteranodon.Scale = Randomizer.NextFloat(0.4f, 0.8f);
 											}
 											
 											// The pteranodon's acceleration and velocity are
@@ -1981,7 +1975,7 @@ namespace Rocketgirl
 													enemySprite.Position = f14CloseupSprite.MissilePosition;
 													enemySprite.Rotation = Randomizer.NextFloat(-1 * (float)Math.PI, (float)Math.PI);
 													enemySprite.RotationVelocity = Randomizer.NextFloat(-1 * (float)Math.PI, (float)Math.PI);
-													enemySprite.Scale = DEPTH_WALLS;
+													enemySprite.Scale = 0.35f;
 													enemySprite.ScaleMin = enemySprite.Scale;
 													enemySprite.ScaleMax = float.PositiveInfinity;
 													enemySprite.Velocity = new Vector2((float)Math.Cos(f14CloseupSprite.Rotation), (float)Math.Sin(f14CloseupSprite.Rotation));
@@ -2089,16 +2083,16 @@ namespace Rocketgirl
 								}
 								
 								// Frame-0 enemies (obstacles) pulse on the beat by switching
-								// between two scale constants.
+								// between two scales.
 								if (sprite.FrameIndex == 0)
 								{
 									if (doBeat)
 									{
-										sprite.Scale = DEPTH_SHRAPNEL;
+										sprite.Scale = 0.4f;
 									}
 									else
 									{
-										sprite.Scale = DEPTH_ENEMIES_REAR;
+										sprite.Scale = 0.3f;
 									}
 								}
 							}
@@ -2150,9 +2144,9 @@ namespace Rocketgirl
 										
 										puff.Velocity = new Vector2(Randomizer.NextFloat(-800, -600), 0);
 										
-										// Integer jitter from -100 up to NUM_ENEMIES minus one on
+										// Integer jitter from -100 up to 99 on
 										// both axes.
-										puff.Velocity += new Vector2(Randomizer.Instance.Next(-100, NUM_ENEMIES), Randomizer.Instance.Next(-100, NUM_ENEMIES));
+										puff.Velocity += new Vector2(Randomizer.Instance.Next(-100, 100), Randomizer.Instance.Next(-100, 100));
 										
 										var lifespan = (float)Randomizer.Instance.NextDouble() * 2 + 1;
 										
@@ -2410,7 +2404,7 @@ namespace Rocketgirl
 								
 								// The random value is thrown away; the call only moves the
 								// generator forward.
-								Randomizer.NextFloat(DEPTH_SHRAPNEL, 0.5f);
+								Randomizer.NextFloat(0.4f, 0.5f);
 								
 								// Rocks above the middle of the screen are ceiling and take the
 								// ceiling colours; the rest are floor.
@@ -2510,7 +2504,7 @@ namespace Rocketgirl
 									
 									puff.Velocity = new Vector2(Randomizer.NextFloat(-500, -400), 0);
 									
-									puff.Velocity += new Vector2(Randomizer.Instance.Next(-100, NUM_ENEMIES), Randomizer.Instance.Next(-100, NUM_ENEMIES));
+									puff.Velocity += new Vector2(Randomizer.Instance.Next(-100, 100), Randomizer.Instance.Next(-100, 100));
 									
 									var lifespan = (float)Randomizer.Instance.NextDouble() * 2 + 1;
 									
@@ -2563,11 +2557,11 @@ namespace Rocketgirl
 								{
 									puff.Color = Color.White;
 									
-									puff.Depth = 0.095f;
+									puff.Depth = DEPTH_PUFFS;
 									
 									puff.Position = girl.Position + new Vector2(ROCKETGIRL_SMOKE_OFFSET_X, ROCKETGIRL_SMOKE_OFFSET_Y - (float)Math.Sin(girl.Rotation) * 75);
 									
-									puff.Velocity = new Vector2(Randomizer.NextFloat(-900, -500), Randomizer.Instance.Next(-100, NUM_ENEMIES));
+									puff.Velocity = new Vector2(Randomizer.NextFloat(-900, -500), Randomizer.Instance.Next(-100, 100));
 									
 									var lifespan = Randomizer.NextFloat(1, 3);
 									
@@ -2617,7 +2611,7 @@ namespace Rocketgirl
 						
 										player.Velocity = new Vector2(velocityX, velocityY);
 
-										soundEffectShot.Play(DEPTH_ENEMIES_REAR, Randomizer.NextFloat(-0.5f, 0.5f), 0);
+										soundEffectShot.Play(0.3f, Randomizer.NextFloat(-0.5f, 0.5f), 0);
 									}
 								}
 							}
@@ -2803,7 +2797,7 @@ namespace Rocketgirl
 										
 										sprite.RotationVelocity = Randomizer.NextFloat(-1 * (float)Math.PI, (float)Math.PI);
 										
-										sprite.Scale = DEPTH_WALLS;
+										sprite.Scale = 0.35f;
 										
 										sprite.ScaleMin = sprite.Scale;
 										sprite.ScaleMax = float.PositiveInfinity;
@@ -3016,7 +3010,7 @@ namespace Rocketgirl
 									enemySprite.Position = new Vector2(ScreenDimensions.Width + enemySprite.Width, Randomizer.NextFloat(wallProxyTop.Position.Y + 10, wallProxyBottom.Position.Y - 10));
 									enemySprite.Rotation = Randomizer.NextFloat(-1 * (float)Math.PI, (float)Math.PI);
 									enemySprite.RotationVelocity = Randomizer.NextFloat(-1 * (float)Math.PI, (float)Math.PI);
-									enemySprite.Scale = DEPTH_WALLS;
+									enemySprite.Scale = 0.35f;
 									enemySprite.ScaleMin = enemySprite.Scale;
 									enemySprite.ScaleMax = float.PositiveInfinity;
 									enemySprite.Velocity = new Vector2(difficulty_world_speed_x, 0);
@@ -3047,7 +3041,7 @@ namespace Rocketgirl
 									enemySprite.Position = trex.Position; 
 									enemySprite.Rotation = Randomizer.NextFloat(-1 * (float)Math.PI, (float)Math.PI);
 									enemySprite.RotationVelocity = Randomizer.NextFloat(-1 * (float)Math.PI, (float)Math.PI);
-									enemySprite.Scale = DEPTH_WALLS;
+									enemySprite.Scale = 0.35f;
 									enemySprite.ScaleMin = enemySprite.Scale;
 									enemySprite.ScaleMax = float.PositiveInfinity;
 									enemySprite.Velocity = girl.Position - trex.Position;
@@ -3089,13 +3083,13 @@ namespace Rocketgirl
 										
 										sprite.Velocity += -enemySprite.Velocity / 2;
 										
-										soundEffectLaser.Play(DEPTH_ENEMIES_REAR, Randomizer.NextFloat(-0.5f, 0.5f), 0);
+										soundEffectLaser.Play(0.3f, Randomizer.NextFloat(-0.5f, 0.5f), 0);
 										break;
 									case 2:
-										// The spread runs from -100 up to NUM_ENEMIES in steps of
+										// The spread runs from -100 up to 100 in steps of
 										// 50. Outer shots are slower: at offset ±100 the speed is
 										// 0.9×.
-										for (var shotOffset = -100; shotOffset <= NUM_ENEMIES; shotOffset += 50)
+										for (var shotOffset = -100; shotOffset <= 100; shotOffset += 50)
 										{
 											var enemySpriteMulti = (AnimatedSprite)nextSpriteFromArray(enemies);
 											if (enemySpriteMulti == null) continue;
@@ -3123,7 +3117,7 @@ namespace Rocketgirl
 											}
 										}
 										
-										soundEffectLaser.Play(DEPTH_ENEMIES_REAR, Randomizer.NextFloat(-0.5f, 0.5f), 0);
+										soundEffectLaser.Play(0.3f, Randomizer.NextFloat(-0.5f, 0.5f), 0);
 										break;
 								}
 							}
@@ -3302,8 +3296,7 @@ namespace Rocketgirl
 								
 								if (trex.Enabled)
 								{
-									// ROCKETGIRL_TARGET_OFFSET_X is used as the odds here.
-									if (Randomizer.Instance.Next(ROCKETGIRL_TARGET_OFFSET_X) == 0)
+									if (Randomizer.Instance.Next(500) == 0)
 									{
 										// change shooter colors
 										foreach (ShooterSprite sprite in shooters)
@@ -3444,7 +3437,7 @@ namespace Rocketgirl
 									
 									girl.FrameIndexVelocity = 0.5f;
 									
-									girl.Acceleration = new Vector2(0, PLAYER_POSITION_BASE_X_TREX);
+									girl.Acceleration = new Vector2(0, 800f);
 									girl.RotationVelocity = 2;
 									
 									girl.Velocity = new Vector2(10, -10);
@@ -3455,7 +3448,7 @@ namespace Rocketgirl
 						
 									player.Enabled = false;
 									
-									soundEffectGirlDied.Play(0.5f, Randomizer.NextFloat(0, DEPTH_ENEMIES_REAR), 0);
+									soundEffectGirlDied.Play(0.5f, Randomizer.NextFloat(0, 0.3f), 0);
 									
 									target.Visible = false;
 									
@@ -3501,7 +3494,7 @@ namespace Rocketgirl
 							
 							if (girl.FrameIndex == 89)
 							{
-								girl.FrameIndexVelocity = DEPTH_ENEMIES;
+								girl.FrameIndexVelocity = 0.25f;
 							}
 							
 							if (girl.FrameIndex == GIRL_FRAMES_DIED_END)
@@ -3677,7 +3670,7 @@ namespace Rocketgirl
 							var angle = girl.Rotation + ROCKETGIRL_ROCKET_ROTATION_OFFSET;
 
 							var targetOffset = new Vector2(ROCKETGIRL_TARGET_OFFSET_X, ROCKETGIRL_TARGET_OFFSET_Y);
-							targetOffset *= Randomizer.NextFloat(DEPTH_PLAYER, 1.0f);
+							targetOffset *= Randomizer.NextFloat(0.1f, 1.0f);
 							
 							target.Position = girl.Position + new Vector2((float)Math.Cos(angle) * targetOffset.Length(), (float)Math.Sin(angle) * targetOffset.Length());
 							
@@ -3723,7 +3716,7 @@ namespace Rocketgirl
 								
 								extraLifeCountForLevel--;
 								
-								soundEffectPowerup.Play(DEPTH_SHRAPNEL, 0, 0);
+								soundEffectPowerup.Play(0.4f, 0, 0);
 							}
 						}
 						
@@ -3792,7 +3785,7 @@ namespace Rocketgirl
 								
 								puff.Velocity = new Vector2(Randomizer.NextFloat(-1000, -800), 0);
 								
-								puff.Velocity += new Vector2(Randomizer.Instance.Next(-100, NUM_ENEMIES), Randomizer.Instance.Next(-100, NUM_ENEMIES));
+								puff.Velocity += new Vector2(Randomizer.Instance.Next(-100, 100), Randomizer.Instance.Next(-100, 100));
 								
 								var lifespan = (float)Randomizer.Instance.NextDouble() * 2 + 1;
 								
@@ -3820,11 +3813,11 @@ namespace Rocketgirl
 								
 								puff.Velocity = new Vector2(-(float)Math.Cos(player.Rotation) * 1750, -(float)Math.Sin(player.Rotation) * 500);
 								
-								puff.Velocity += new Vector2(Randomizer.Instance.Next(-100, NUM_ENEMIES), Randomizer.Instance.Next(-100, NUM_ENEMIES));
+								puff.Velocity += new Vector2(Randomizer.Instance.Next(-100, 100), Randomizer.Instance.Next(-100, 100));
 								
 								var lifespan = (float)Randomizer.Instance.NextDouble() * 2 + 1;
 								
-								puff.Alpha = DEPTH_STARS;
+								puff.Alpha = 0.9f;
 								
 								puff.Rotation = (float)Randomizer.Instance.NextDouble() * (float)Math.PI * 2;
 								puff.Scale = 2.5f;
@@ -3838,9 +3831,9 @@ namespace Rocketgirl
 						// player
 						player.Acceleration = new Vector2(100, player.Velocity.Y * -1);
 						
-						// Forward speed is fixed at PLAYER_POSITION_BASE_X_TREX, so the player
+						// Forward speed is fixed at 800, so the player
 						// flies off to the right.
-						player.Velocity = new Vector2(PLAYER_POSITION_BASE_X_TREX, player.Velocity.Y);
+						player.Velocity = new Vector2(800f, player.Velocity.Y);
 						
 						player.Velocity += new Vector2(0, (ScreenDimensions.MidY - player.Position.Y) / 3);
 						
@@ -3878,9 +3871,9 @@ namespace Rocketgirl
 							
 							if (girl.FrameIndex == 29)
 							{
-								// Uses the death and blowing frame constants to cycle a frame
+								// Uses the blowing frame constant to cycle a frame
 								// range while the end frame is reached.
-								girl.FrameIndex = (girlSkirtFrameCounter++) % GIRL_FRAMES_DIED_START + GIRL_FRAMES_BLOWING_START;
+								girl.FrameIndex = (girlSkirtFrameCounter++) % 30 + GIRL_FRAMES_BLOWING_START;
 							}
 							else
 							{
@@ -3914,7 +3907,7 @@ namespace Rocketgirl
 						var angleComplete = girl.Rotation + ROCKETGIRL_ROCKET_ROTATION_OFFSET;
 
 						var targetOffsetComplete = new Vector2(ROCKETGIRL_TARGET_OFFSET_X, ROCKETGIRL_TARGET_OFFSET_Y);
-						targetOffsetComplete *= Randomizer.NextFloat(DEPTH_PLAYER, 1.0f);
+						targetOffsetComplete *= Randomizer.NextFloat(0.1f, 1.0f);
 						
 						target.Position = girl.Position + new Vector2((float)Math.Cos(angleComplete) * targetOffsetComplete.Length(), (float)Math.Sin(angleComplete) * targetOffsetComplete.Length());
 						

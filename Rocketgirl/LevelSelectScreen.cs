@@ -86,7 +86,7 @@ namespace Rocketgirl
                 back.Scale = 2f + (0.5f * i / 4);
                 // i / 4 is integer division and is 0 for i below 4, so every copy shrinks at the
                 // same rate, 0.7 per second.
-                back.ScaleVelocity = (DEPTH_TITLE_GIRL + (0.5f * (i / 4))) * -1;
+                back.ScaleVelocity = (0.7f + (0.5f * (i / 4))) * -1;
                 backgrounds.Add(back);
                 components.Add(back);
             }
@@ -286,7 +286,7 @@ namespace Rocketgirl
             }
 
             // move the buttons along with a scroll
-            scrollVelocity *= DEPTH_TITLE_BACKGROUND;
+            scrollVelocity *= 0.9f;
             // float.MaxValue means no target, and the scroll then only decays.
             float destX = float.MaxValue;
             if (positionOffset.X > 0)

@@ -102,7 +102,7 @@ namespace Rocketgirl
         b.ScaleX = Constants.TITLE_BACKGROUND_WIDTH/2048.0f;
         b.ScaleY = Constants.TITLE_BACKGROUND_HEIGHT/1024.0f;
         b.Scale = 2 + .5f*i/4;
-        b.ScaleVelocity = (DEPTH_TITLE_GIRL) + .5f*(i/4);
+        b.ScaleVelocity = .7f + .5f*(i/4);
         backgrounds.Add(b);
         components.Add(b);
       }
@@ -521,7 +521,7 @@ namespace Rocketgirl
           s.Velocity = new Vector2(-100, 100); 
                 s.Velocity += new Vector2(Randomizer.Instance.Next(-100, 100), Randomizer.Instance.Next(0, 200));
           float decayTime = (float)Randomizer.Instance.NextDouble()*2.0f + 3.0f;
-          s.Alpha = DEPTH_TITLE_FLOOR;
+          s.Alpha = .8f;
           s.Rotation = (float)Randomizer.Instance.NextDouble()*MathHelper.Pi*2.0f;
           s.Scale = 1f*girl.Scale;
           s.Velocity *= s.Scale/2;

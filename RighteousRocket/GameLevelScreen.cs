@@ -1056,7 +1056,7 @@ namespace RighteousRocket
             // board
             this.board = new Sprite(Game, "pixel_white");
             this.board.Depth = DEPTH_PLAYER + 0.02F;
-            this.board.Scale = (float)0.25;
+            this.board.Scale = 0.25F;
             this.components.Add(this.board);
 
             // equalizer bars
@@ -4100,7 +4100,7 @@ namespace RighteousRocket
 
                                             #endregion
                                         }
-                                        shooter.GuitarFrameIndex = Randomizer.Instance.Next(1, ENEMY_FRAME_INDEX_QUARTERNOTE);
+                                        shooter.GuitarFrameIndex = Randomizer.Instance.Next(1, 4);
                                         shooter.IsDestructible = false;
 
                                         float minY = ScreenDimensions.MinY;

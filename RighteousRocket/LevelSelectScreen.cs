@@ -80,7 +80,7 @@ namespace RighteousRocket
                 backgroundSetting.ScaleX = (Constants.TITLE_BACKGROUND_WIDTH / 2048f);
                 backgroundSetting.ScaleY = (Constants.TITLE_BACKGROUND_HEIGHT / 1024f);
                 backgroundSetting.Scale = 2 + 0.5f * i / 4f;
-                backgroundSetting.ScaleVelocity = -(DEPTH_TITLE_GIRL + 0.5f * (i / 4));
+                backgroundSetting.ScaleVelocity = -(0.7f + 0.5f * (i / 4));
 
                 backgrounds.Add(backgroundSetting);
                 this.components.Add(backgroundSetting);
@@ -284,7 +284,7 @@ namespace RighteousRocket
 				// Lifespan runs 1..3 seconds. AlphaVelocity takes the starting alpha of 0.8 to
 				// zero over exactly that time.
 				float lifespan = (float)Randomizer.Instance.NextDouble() * 2f + 1f;
-				sprite.Alpha = DEPTH_TITLE_FLOOR;
+				sprite.Alpha = 0.8f;
 				sprite.Rotation = (float)Randomizer.Instance.NextDouble() * (float)Math.PI * 2;
 				sprite.Scale = 2;
 				sprite.AlphaVelocity = -sprite.Alpha / lifespan;

@@ -113,7 +113,7 @@ namespace RighteousRocket
         new_background.Scale = 2.0f + (0.5f * i / 4.0f);
         // i / 4 is integer division, so for i in 0..3 the added term is always zero and every copy
         // shrinks at the same rate.
-        new_background.ScaleVelocity = (DEPTH_TITLE_GIRL + (0.5f * (i / 4))) * -1.0f;
+        new_background.ScaleVelocity = (0.7f + (0.5f * (i / 4))) * -1.0f;
         backgrounds.Add(new_background);
         components.Add(new_background);
       }

@@ -107,7 +107,7 @@ namespace Rocketgirl
             {
                 base.Scale = this.baseScale * (-((float)Math.Cos(this.ropeAngle)) + 2f) / 2f;
             }
-            this.ropeSprite.Depth = base.Depth + 1E-004f;
+            this.ropeSprite.Depth = base.Depth + 0.0001f;
             this.ropeSprite.ScaleY = base.Scale;
             // The rope's top is drawn 720 pixels above the anchor, one screen height, so it
             // reaches in from above the view.

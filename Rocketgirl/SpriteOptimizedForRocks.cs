@@ -33,9 +33,9 @@ namespace Rocketgirl
             float seconds = (float)gameTime.ElapsedGameTime.TotalSeconds;
             // Elapsed time is capped at 0.05 s, so one long frame moves a rock at most one
             // twentieth of a second's worth.
-            if (seconds > 5E-002f)
+            if (seconds > 0.05f)
             {
-                seconds = 5E-002f;
+                seconds = 0.05f;
             }
             // Position is advanced with the old velocity before acceleration is applied, a simple
             // explicit Euler step.

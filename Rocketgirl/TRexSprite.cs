@@ -62,11 +62,11 @@ namespace Rocketgirl
         {
             // Frames are trex_0001, 0003 … 0029, then back down 0029 … 0001, 30 in all, so the
             // roar animation plays forward and then reverses.
-            for (int i = 0x1; i <= 30; i += 2)
+            for (int i = 1; i <= 30; i += 2)
             {
                 AddFrame("trex_" + i.ToString("D4"));
             }
-            for (int j = 0x1d; j >= 1; j -= 2)
+            for (int j = 29; j >= 1; j -= 2)
             {
                 AddFrame("trex_" + j.ToString("D4"));
             }
